@@ -1,5 +1,4 @@
 namespace Wordpress {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute ("Xamarin.Android.Build.Tasks", "13.1.99.67")]
 	public partial class Resource {
 		static Resource()
 		{

@@ -449,7 +449,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
 
             if (isFirstLoad == 0)
             {
-                _commentList = await GetJson.GetVideoCommentsAsync(this, pageToken).ConfigureAwait(false);
+                _commentList = await GetJson.GetVideoCommentsAsync(this, _id.ToString(), pageToken).ConfigureAwait(false);
 
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
@@ -477,7 +477,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             {
                 // Paging path: the fetch and the appending both run on the background task started
                 // in OnLoadStarted.
-                _commentList = await GetJson.GetVideoCommentsAsync(this, pageToken).ConfigureAwait(false);
+                _commentList = await GetJson.GetVideoCommentsAsync(this, _id.ToString(), pageToken).ConfigureAwait(false);
                 _cAdapter = _mRecyclerView?.GetAdapter() as VidCommentsAdapter;
 
                 // Comments already in the adapter are skipped, so pages that overlap add no

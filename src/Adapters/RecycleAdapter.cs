@@ -1048,8 +1048,8 @@ public class RecycleAdapter : ListViewAdapter
 								try
 								{
 									Function.ShareAppFunction(
-										_context ?? Platform.AppContext, share: 0,
-										link: $"{_context?.GetString(Resource.String.Site)}/?p={p.Id}",
+										_context ?? Platform.AppContext, type: 0,
+										articleLink: $"{_context?.GetString(Resource.String.Site)}/?p={p.Id}",
 										title: p?.Title?.Rendered);
 								}
 								catch (Exception)
@@ -1094,8 +1094,8 @@ public class RecycleAdapter : ListViewAdapter
 									{
 										try
 										{
-											await Database.DeleteOneAsync((await Database.GetKeyByPostIdAsync(p!.Id.ToString()!))
-												.ConfigureAwait(false)).ConfigureAwait(false);
+											await Database.DeleteOneAsync((await Database.GetKeyByPostIdAsync(p!.Id.ToString()!)
+												.ConfigureAwait(false))).ConfigureAwait(false);
 										}
 										catch (Exception ex)
 										{
@@ -1238,8 +1238,8 @@ public class RecycleAdapter : ListViewAdapter
 		// taken from PostLimits (default 10), and cached with a lifetime of 15.
 		if (catList != null && catList.Count > 0) return catList;
 
-		var categoryList = await GetJson.GetCategoriesAsync(context: _context, page: 1,
-			Function.Pref?.GetInt("PostLimits", 10), parent: null).ConfigureAwait(false);
+		var categoryList = await GetJson.GetCategoriesAsync(context: _context, pageIndex: 1,
+			Function.Pref?.GetInt("PostLimits", 10)).ConfigureAwait(false);
 
 		await Function.AddToCacheAsync(_context?.GetString(Resource.String.Site) + "/Categories", categoryList,
 			15).ConfigureAwait(false);

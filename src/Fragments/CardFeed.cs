@@ -232,9 +232,10 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             if (_mRecyclerView != null)
             {
                 _mRecyclerView.HasFixedSize = true;
-                // The first load passes registerAds, which none of the later reloads do.
+                // The first load saves page 1 to the cache (what NewsSlider reads), which none of
+                // the later reloads do.
                 GetJson.RunTask(() => GetJson.DownloadFeedAsync(_activity, 0, _shimmerText, _mRecyclerView, _cardMessage,
-                    PageIndex, true, registerAds: true), _shimmerText, _mRecyclerView, _cardMessage);
+                    PageIndex, true, saveData: true), _shimmerText, _mRecyclerView, _cardMessage);
             }
             
             // This subscription must be removed in OnDestroy, since the static event would
@@ -472,8 +473,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             var manager = _activity?.SupportFragmentManager;
             var trans = manager?.BeginTransaction();
 
-            bundle.PutString("ProfileID", e.NewText);
-            bundle.PutString("ProfileName", e.NewText);
+            bundle.PutString("ProfileID", e.Query);
+            bundle.PutString("ProfileName", e.Query);
             bundle.PutString("ProfileAdapter", "Search");
             try
             {

@@ -14,7 +14,6 @@ using Facebook.Shimmer;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
 using Wordpress.Models;
-using Wordpress.Services;
 using Com.Telerik.Widget.List;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextView;
@@ -285,7 +284,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                     case 1:
                         try
                         {
-                            _categoryList = await GetJson.GetCategoriesAsync(_context,catIndex).ConfigureAwait(false );
+                            _categoryList = await GetJson.GetCategoriesAsync(_context,catIndex, 10).ConfigureAwait(false );
                             // An empty or null page means there is nothing more to load, so
                             // load-more is ended.
                             if (_categoryList == null || _categoryList.Count == 0)
@@ -333,7 +332,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                         return;
                 }
 
-                _categoryList = await GetJson.GetCategoriesAsync(_context,catIndex).ConfigureAwait(false );
+                _categoryList = await GetJson.GetCategoriesAsync(_context,catIndex, 10).ConfigureAwait(false );
                 GetJson.UpdateUi(_context, "C", _categoryList?.FindAll(m => m?.Count > 0 == true),
                     shimmerFrameLayout, recycleview, errorMessage);
 
@@ -370,7 +369,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         GetJson.UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview,
-                            ViewStates.Gone, errorMessage);
+                            ViewStates.Gone, errorMessage, ViewStates.Visible);
                         ((TextView)errorMessage.FindViewById<MaterialTextView>(Resource.Id.tvmessageTitle)).Text =
                             _context?.GetString(Resource.String.network_connect_faile);
                         errorMessage.FindViewById<MaterialTextView>(Resource.Id.tvRetry).Visibility =
@@ -388,7 +387,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 GetJson.UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview,
-                    ViewStates.Gone, errorMessage);
+                    ViewStates.Gone, errorMessage, ViewStates.Visible);
                 ((TextView)errorMessage.FindViewById<MaterialTextView>(Resource.Id.tvmessageTitle)).Text =
                     _context?.GetString(Resource.String.network_connect_faile);
                 errorMessage.FindViewById<MaterialTextView>(Resource.Id.tvRetry).Visibility =
@@ -399,7 +398,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
         {
             // Any other failure makes one more blocking download attempt; an exception thrown here
             // escapes this method.
-            _categoryList = GetJson.GetCategoriesAsync(_context,catIndex).GetAwaiter()
+            _categoryList = GetJson.GetCategoriesAsync(_context,catIndex, 10).GetAwaiter()
                 .GetResult()?.FindAll(m => m.Count > 0);
             GetJson.UpdateUi(_context, "C", _categoryList, shimmerFrameLayout, recycleview, errorMessage);
             await Function.AddToCacheAsync($"{_context?.GetString(Resource.String.categories)}" + "/Categories",

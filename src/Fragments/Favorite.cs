@@ -2,6 +2,16 @@ using Com.Telerik.Widget.List;
 using Facebook.Shimmer;
 using Google.Android.Material.TextView;
 using Wordpress.Adapters;
+using Android.Gms.Ads;
+using Android.Gms.Ads.Initialization;
+using Android.Graphics;
+using Android.Views;
+using AndroidX.Core.View;
+using AndroidX.Fragment.App;
+using AndroidX.RecyclerView.Widget;
+using Microsoft.Maui.ApplicationModel;
+using Wordpress.Helpers;
+using SearchView = AndroidX.AppCompat.Widget.SearchView;
 
 namespace Wordpress.Fragments;
 

@@ -1,7 +1,11 @@
 using Com.Telerik.Widget.List;
 using Google.Android.Material.Button;
 using Google.Android.Material.TextView;
-using Wordpress.Activities.RssDetails;
+using static Wordpress.Activities.RssDetails;
+using Android.Views;
+using AndroidX.AppCompat.App;
+using Wordpress.Helpers;
+using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 
 namespace Wordpress.Fragments;
 

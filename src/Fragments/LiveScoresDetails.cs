@@ -28,7 +28,6 @@ using Org.JsoupLib;
 using Org.JsoupLib.Nodes;
 
 using Wordpress.Helpers;
-using Wordpress.Helpers.Class;
 using static Wordpress.Helpers.Function;
 
 using Color = Android.Graphics.Color;

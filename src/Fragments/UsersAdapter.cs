@@ -149,7 +149,7 @@ namespace Wordpress.Fragments
                 }
 
 
-                Items.AddRange(Items.Count, list);
+                foreach (var t in list) Items.Add(t);
             }
 
             return Task.Run((Action) Action);

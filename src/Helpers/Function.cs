@@ -92,13 +92,13 @@ public static class Function
     /// Each tag becomes a space so words on either side stay apart. Entities are decoded after the
     /// tags are removed.
     /// </summary>
-    public static string ExtractText(ReadOnlyMemory<char> html)
+    public static string ExtractText(this ReadOnlyMemory<char> html)
     {
         var withoutHtml = new Regex(@"<[^>]+>", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.NonBacktracking, TimeSpan.FromMilliseconds(20));
         return System.Net.WebUtility.HtmlDecode(withoutHtml.Replace(html.ToString(), " "));
     }
 
-    public static ReadOnlySpan<char> TimeAgo(DateTime dt)
+    public static ReadOnlySpan<char> TimeAgo(this DateTime dt)
     {
         return global::TimeAgo.DateTimeExtensions.TimeAgo(dt, "ar");
     }

@@ -81,8 +81,8 @@ public static class GetJson
         };
 
     /// <summary>
-    /// Every endpoint must answer with a JSON array, because the body is always read as
-    /// List&lt;T&gt;. A new HttpClient with TLS 1.2 and gzip decompression is created and disposed
+    /// An array answer is read as List&lt;T&gt;, an object answer (the YouTube Data API, translate)
+    /// as a one-element list. A new HttpClient with TLS 1.2 and gzip decompression is created and disposed
     /// on each call.
     /// </summary>
     private static async Task<List<T>> FetchJsonAsync<T>(string uri)
@@ -95,8 +95,8 @@ public static class GetJson
         client.DefaultRequestHeaders.AcceptEncoding.Add(
             new System.Net.Http.Headers.StringWithQualityHeaderValue("gzip"));
         using var request = new HttpRequestMessage(HttpMethod.Get, uri);
-        // ResponseHeadersRead returns as soon as headers arrive, so the body is deserialized
-        // straight from the network stream without being buffered first.
+        // ResponseHeadersRead returns as soon as headers arrive, so the body is parsed straight
+        // from the network stream.
         using var response = await client.SendAsync(
                 request,
                 HttpCompletionOption.ResponseHeadersRead,
@@ -116,8 +116,13 @@ public static class GetJson
         var streamTask = await response.Content.ReadAsStreamAsync(CancellationToken.None)
             .ConfigureAwait(false);
         if (response.IsSuccessStatusCode)
-            return await System.Text.Json.JsonSerializer.DeserializeAsync<List<T>>(streamTask, JsonSerializerOptions,
-                CancellationToken.None).ConfigureAwait(false);
+        {
+            using var json = await JsonDocument.ParseAsync(streamTask, default, CancellationToken.None)
+                .ConfigureAwait(false);
+            return json.RootElement.ValueKind == JsonValueKind.Object
+                ? [json.RootElement.Deserialize<T>(JsonSerializerOptions)]
+                : json.RootElement.Deserialize<List<T>>(JsonSerializerOptions);
+        }
         var content = await StreamToStringAsync(streamTask).ConfigureAwait(false);
         throw new ApiException
         {
@@ -794,7 +799,7 @@ public static class GetJson
                 //Number of comments per page
                 {"maxResults", $"{Function.Pref?.GetInt("PostLimits", 5)}"},
                 {"pageToken", pageToken},
-                {"parentID", parentId}
+                {"parentId", parentId}
             };
             var items = await FetchJsonAsync<SubCommentsRoot>(
                     RequestUriUtil.GetUriWithQueryString(
@@ -830,10 +835,11 @@ public static class GetJson
                 //Text To Translate
                 {"q", textToTranslate}
             };
-            return await FetchJsonAsync<Sentence>(RequestUriUtil.GetUriWithQueryString(
+            // The answer is an object whose sentences hold the translation.
+            return (await FetchJsonAsync<TranslateRoot>(RequestUriUtil.GetUriWithQueryString(
                 "https://translate.googleapis.com/translate_a/single?client=gtx&sl=auto" +
                 "&format=html&dt=t&ie=UTF-8&oe=UTF-8&dj=1&source=icon",
-                postListAll)).ConfigureAwait(false);
+                postListAll)).ConfigureAwait(false))?[0]?.Sentences ?? Enumerable.Empty<Sentence>().ToList();
         }
         catch (EOFException)
         {
