@@ -95,7 +95,7 @@ namespace Java.Lang.Reflect
             var ps = _m.GetParameters();
             var a = new object[ps.Length];
             for (var i = 0; i < ps.Length && i < args.Length; i++)
-                a[i] = args[i] is Boolean b && ps[i].ParameterType == typeof(bool) ? b.Value : args[i];
+                a[i] = args[i] is Boolean b && ps[i].ParameterType == typeof(bool) ? (object)b.Value : args[i];
             return _m.Invoke(obj, a) as Object;
         }
     }

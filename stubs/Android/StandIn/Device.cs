@@ -31,7 +31,6 @@ namespace StandIn
 
         public static Assembly App { get; private set; }
         public static Application Application { get; internal set; }
-        public static bool Booted => _main != null;
         public static bool IsMainThread => _main == null || Thread.CurrentThread == _main;
         internal static long Now => Clock.ElapsedMilliseconds;
 
@@ -53,11 +52,6 @@ namespace StandIn
         public static void Post(Action action, long delayMs = 0)
         {
             lock (Gate) { Queue.Add(new Item(action, Now + Math.Max(0, delayMs), _seq++)); Monitor.PulseAll(Gate); }
-        }
-
-        public static void RemoveCallbacks(Action action)
-        {
-            lock (Gate) Queue.RemoveAll(i => i.Run == action);
         }
 
         static Item TakeDue(long until)
@@ -166,7 +160,7 @@ namespace StandIn
         // ---- log and errors ----
         public static void Log(string line)
         {
-            lock (LogLines) LogLines.Add(line);
+            lock (LogLines) LogLines.Add(line?.Replace("\r", "").Replace("\n", "\\n"));
         }
 
         public static List<string> TakeLog()
@@ -187,8 +181,11 @@ namespace StandIn
             {
                 if (Seen.TryGetValue(e.Exception, out _)) return;
                 Seen.Add(e.Exception, null);
-                var frame = AppFrame(new StackTrace(1, true));
-                if (frame == null) return;
+                var trace = new StackTrace(1, true);
+                var frame = AppFrame(trace);
+                // What a library throws and catches inside itself (AngleSharp probing encodings) is not the app's.
+                if (frame == null || trace.GetFrames().TakeWhile(f => f.GetMethod()?.DeclaringType?.Assembly != App)
+                        .Any(f => f.GetMethod()?.DeclaringType?.Assembly.GetName().Name?.StartsWith("AngleSharp") == true)) return;
                 var err = new Error(e.Exception.GetType().FullName, e.Exception.Message, frame, false);
                 lock (Errors) if (!Errors.Contains(err)) Errors.Add(err);
             }
@@ -283,30 +280,5 @@ namespace StandIn
             if (Shown.Count > 0) { Shown[^1].OnBackPressed(); return; }
             TopActivity?.OnBackPressed();
         }
-
-        /// The views of the screen: the top activity's decor view, then each window shown over it.
-        public static IEnumerable<View> Screen()
-        {
-            if (TopActivity?.Window.DecorView is { } d) yield return d;
-            foreach (var w in Shown.ToList()) if (w.Window.DecorView is { } v) yield return v;
-        }
-
-        /// The visible views of the screen, depth first, with their depth (what the host's `screen` prints).
-        public static IEnumerable<(View View, int Depth)> VisibleTree()
-        {
-            static IEnumerable<(View, int)> Walk(View v, int d)
-            {
-                if (v.Visibility != ViewStates.Visible) yield break;
-                yield return (v, d);
-                if (v is ViewGroup g)
-                    for (var i = 0; i < g.ChildCount; i++)
-                        foreach (var x in Walk(g.GetChildAt(i), d + 1)) yield return x;
-            }
-            return Screen().SelectMany(r => Walk(r, 0));
-        }
-
-        /// The nth (from 1) visible view whose id has that name, or null.
-        public static View FindVisible(string idName, int n = 1) =>
-            VisibleTree().Select(x => x.View).Where(v => v.Id != 0 && Res.Name(v.Id) == idName).Skip(n - 1).FirstOrDefault();
     }
 }

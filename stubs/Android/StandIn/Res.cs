@@ -124,7 +124,9 @@ namespace StandIn
         /// A string resource's text; for a colour, dimension, bool or integer, its value as text (as Android coerces it).
         public static string String(int id)
         {
-            var e = Value(id) ?? throw Missing(id, "String");
+            // A file resource (font, drawable...) reads as its path, as on Android: res/FOLDER/NAME.EXT.
+            var e = Value(id);
+            if (e == null) return File(id) is { } f ? "res/" + Path.GetRelativePath(Folder, f) : throw Missing(id, "String");
             return Kind(id) == "Color" ? "#" + Color(id).ToArgb().ToString("x8") : Text(e.Value);
         }
 
@@ -172,9 +174,6 @@ namespace StandIn
             var v = e.Value.Trim();
             return v.StartsWith('@') ? Color(Ref(v)) : Android.Graphics.Color.ParseColor(v);
         }
-
-        /// The raw value of a resource (dimen, bool, integer, style...), or null.
-        public static string Raw(int id) => Value(id)?.Value.Trim();
 
         /// The file of a file resource (layout, menu, anim, drawable, font...): Resources/FOLDER/NAME.*, or null.
         public static string File(int id)
