@@ -79,9 +79,8 @@ namespace Wordpress.Activities
                     webViewSettings.JavaScriptEnabled = true;
 
                 webView?.SetWebViewClient(new DeepLinkClient());
-                // Joins the configured site URL with the link path; Android paths begin with "/",
-                // giving a double slash.
-                webView?.LoadUrl(GetString(Resource.String.website_url) + "/" + path);
+                // Joins the configured site URL with the link path, which begins with "/".
+                webView?.LoadUrl(GetString(Resource.String.website_url) + path);
             }
         }
 

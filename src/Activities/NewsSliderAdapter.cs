@@ -277,7 +277,7 @@ public class NewsSliderAdapter : ListViewAdapter
 
             void RunThread()
             {
-                Task.Run(async () => { holder.MComments.Text = await GetJson.GetCommentsCountAsync(_context, p?.Id.ToString()).ConfigureAwait(false); }).ConfigureAwait(false);
+                Task.Run(async () => { var count = await GetJson.GetCommentsCountAsync(_context, p?.Id.ToString()).ConfigureAwait(false); MainThread.BeginInvokeOnMainThread(() => holder.MComments.Text = count); }).ConfigureAwait(false);
             }
 
             // set banner admob
@@ -356,8 +356,8 @@ public class NewsSliderAdapter : ListViewAdapter
     }
 
     /// <summary>
-    /// Toggles the favourite for p based on _added: adds a row built from the current _feedImg and
-    /// _mDescription, or deletes the row found by post id.
+    /// Toggles the favourite for p by whether its post id is saved: adds a row built from p, or
+    /// deletes the row found by post id.
     /// </summary>
     private async void AddFavorite(IDisposable holder, RootObject p)
     {
@@ -377,15 +377,15 @@ public class NewsSliderAdapter : ListViewAdapter
             {
                 //spin the animation
                 MainThread.BeginInvokeOnMainThread(() => { if (h.MAddFavorite != null) h.MAddFavorite.Animation = _mRotate; });
-                if (_added == false)
+                // The shared fields (_added, _feedImg, _mDescription) hold the most recently bound
+                // page, so the state, image and body are taken from p itself.
+                if (await Database.CheckExistAsync($"{p?.Id}").ConfigureAwait(false) == 0)
                 {
-                    // Image and Content come from shared fields, so they reflect the most recently
-                    // bound page, which may differ from p.
                     await Database.AddFavoriteAsync(new Database.Favorites
                     {
                         Title = p?.Title?.Rendered,
-                        Image = $"{_feedImg}",
-                        Content = $"{_mDescription}",
+                        Image = p?.Embedded?.WpFeaturedmedia?[0].MediaDetails?.Sizes?.Medium?.SourceUrl,
+                        Content = p?.Content?.Rendered,
                         Author = p?.Embedded?.Author?[0].Name,
                         AuthorPic = p?.Embedded?.Author?[0].AvatarUrls?.Small,
                         Category = p?.Embedded?.WpTerm?[0][0].Name,

@@ -301,8 +301,8 @@ public class RssDetails : AppCompatActivity, RssDetails.IDialogDismiss, IOnIniti
                     {
                         Task.Run(async () =>
                         {
-                            FindViewById<TextView>(Resource.Id.count_tv).Text =
-                                await GetJson.GetCommentsCountAsync(this, $"{_mPostId}").ConfigureAwait(false);
+                            var count = await GetJson.GetCommentsCountAsync(this, $"{_mPostId}").ConfigureAwait(false);
+                            MainThread.BeginInvokeOnMainThread(() => FindViewById<TextView>(Resource.Id.count_tv).Text = count);
                         }).ConfigureAwait(false);
                     }
                     catch (Exception e)

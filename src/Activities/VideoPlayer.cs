@@ -475,9 +475,11 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
             }
             else
             {
-                // Paging path: the fetch and the appending both run on the background task started
-                // in OnLoadStarted.
+                // Paging path: the fetch runs on the background task started in OnLoadStarted, the
+                // appending on the main thread.
                 _commentList = await GetJson.GetVideoCommentsAsync(this, _id.ToString(), pageToken).ConfigureAwait(false);
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
                 _cAdapter = _mRecyclerView?.GetAdapter() as VidCommentsAdapter;
 
                 // Comments already in the adapter are skipped, so pages that overlap add no
@@ -488,6 +490,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
                 // Ends the load-on-demand indicator so the next scroll to the end can trigger
                 // another page.
                 _cAdapter?.NotifyLoadingFinished();
+                });
             }
         }
     }

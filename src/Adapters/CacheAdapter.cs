@@ -173,7 +173,7 @@ public static class CacheAdapter
     /// <summary>
     /// Blank keys are skipped; deleting a key that does not exist has no effect.
     /// </summary>
-    public static async void Empty(params string[] key)
+    public static async Task Empty(params string[] key)
     {
         try
         {

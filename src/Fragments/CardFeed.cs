@@ -232,10 +232,10 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             if (_mRecyclerView != null)
             {
                 _mRecyclerView.HasFixedSize = true;
-                // The first load saves page 1 to the cache (what NewsSlider reads), which none of
-                // the later reloads do.
+                // The first load shows the cached page 1 while it is valid (also off line) and saves
+                // page 1 to the cache (what NewsSlider reads), which none of the later reloads do.
                 GetJson.RunTask(() => GetJson.DownloadFeedAsync(_activity, 0, _shimmerText, _mRecyclerView, _cardMessage,
-                    PageIndex, true, saveData: true), _shimmerText, _mRecyclerView, _cardMessage);
+                    PageIndex, true, saveData: true, getSaved: true), _shimmerText, _mRecyclerView, _cardMessage);
             }
             
             // This subscription must be removed in OnDestroy, since the static event would

@@ -38,10 +38,9 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
     SwipeRefreshBehavior.ISwipeRefreshListener, Android.Gms.Ads.Initialization.IOnInitializationCompleteListener
 {
     /// <summary>
-    /// Static and shared by every instance, so once OnDestroy cancels and disposes it, later
-    /// instances see a cancelled or disposed source.
+    /// Static and shared by every instance; OnDestroy cancels and disposes it, so a new view takes a fresh one.
     /// </summary>
-    private static readonly CancellationTokenSource CancelManager = new ();
+    private static CancellationTokenSource CancelManager = new ();
     /// <summary>
     /// Static, so the latest download result is shared by every instance and overwritten by each
     /// load, including load-more pages.
@@ -176,6 +175,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
 
     public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
     {
+        if (CancelManager.IsCancellationRequested) CancelManager = new();
         var v = inflater?.Inflate(Resource.Layout.fragment_categories, null);
         _rootView = v?.FindViewById<RelativeLayout>(Resource.Id.rootView);
         _mRecyclerView = v?.FindViewById<RadListView>(Resource.Id.mainRecyclerView);
@@ -437,8 +437,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
         try
         {
             Microsoft.Maui.Networking.Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
-            // Cancelling stops pending downloads, but since the source is static and disposed
-            // here, later instances cannot use its token.
+            // Cancelling stops pending downloads; the next view made takes a fresh source.
             CancelManager?.Cancel();
             CancelManager?.Dispose();
             _mAdView?.Destroy();

@@ -229,10 +229,9 @@ namespace Wordpress.Fragments
 					// Runs only after SendEmail returns without throwing; on failure the typed
 					// subject and body stay in place and the send button is not made visible
 					// again.
-					ClearAll();
-
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
+                        ClearAll();
                         _sendFab.Visibility = ViewStates.Visible;
                     });
 
@@ -386,6 +385,7 @@ namespace Wordpress.Fragments
 				{
 					try
 					{
+						_fragmentList.Clear();
 						_fragmentList.Add(new CardFeed());
 						_fragmentList.Add(new Favorite());
 						// Pager and tabs are both right-to-left so swipe direction matches tab

@@ -158,7 +158,7 @@ public class Comments : BottomSheetDialogFragment, LoadOnDemandBehavior.ILoadOnD
                 _commentsList = exList;
                 // An empty first page leaves the message card with the no-comments text.
                 if (_commentsList.Count == 0)
-                    _txtMessage.Text = GetString(Resource.String.Lang_NoComments);
+                    MainThread.BeginInvokeOnMainThread(() => _txtMessage.Text = GetString(Resource.String.Lang_NoComments));
                 GetJson.UpdateUi(_context, "Pc", _commentsList, _shimmerText, _mRecyclerView, _cardMessage, (int)ViewStates.Gone);
             }
             else

@@ -337,7 +337,7 @@ public class LiveScores : Fragment
         {
             // Reads the day before the switch so that the reload below runs only when the
             // selection actually changed; picking the current day again does not refetch.
-            var menuValue = Function.Pref?.GetString(AppInfo.Name + "MatchDay", "now").AsMemory();
+            var menuValue = Function.Pref?.GetString(AppInfo.Name + "MatchDay", "today").AsMemory();
 
             switch (item?.ItemId)
             {
@@ -408,7 +408,7 @@ public class LiveScores : Fragment
             {
                 // The date picker writes its value later from OnDateSet, so here the value is
                 // unchanged for that item and the reload comes from OnDateSet instead.
-                var menuValueNew = Function.Pref?.GetString(AppInfo.Name + "MatchDay", "now").AsMemory();
+                var menuValueNew = Function.Pref?.GetString(AppInfo.Name + "MatchDay", "today").AsMemory();
                 if (!menuValueNew.ToString().Equals(menuValue.ToString()))
                     GetJson.RunTask(LiveScoresData, _shimmerText, _mRecyclerView, _cardMessage);
             }

@@ -184,6 +184,8 @@ public class VidSubComments : BottomSheetDialogFragment, Com.Telerik.Widget.List
             return;
         }
 
+        MainThread.BeginInvokeOnMainThread(() =>
+        {
         _sAdapter = _mRecyclerView?.GetAdapter() as VidSubCommentsAdapter;
         // Rows already in the adapter are skipped, so a repeated page adds no duplicates; this
         // relies on the model's equality.
@@ -195,5 +197,6 @@ public class VidSubComments : BottomSheetDialogFragment, Com.Telerik.Widget.List
 
         // Called even when nothing was added, which ends the loading indicator.
         _sAdapter?.NotifyLoadingFinished();
+        });
     }
 }

@@ -167,12 +167,10 @@ public class Videos : Fragment, Com.Telerik.Widget.List.SwipeRefreshBehavior.ISw
                         });
                         return;
                     }
-                    // The adapter is set here on a background thread. Only the visibility switch
-                    // is posted to the main thread.
                     _vAdapter = new VideosAdapter(_activity, VideoList?.feed.entry);
-                    _mRecyclerView?.SetAdapter(_vAdapter);
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
+                        _mRecyclerView?.SetAdapter(_vAdapter);
                         GetJson.UIupdater(_mShimmerText, ViewStates.Gone, _mRecyclerView, ViewStates.Visible, _cardMessage, ViewStates.Gone);
                     });
                     try

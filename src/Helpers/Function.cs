@@ -58,7 +58,7 @@ public static class Function
             if (isCacheData2 != true) isCacheData2 = !await CacheAdapter.IsExpired(key).ConfigureAwait(false);
             if (isCacheData2)
             {
-                CacheAdapter.Empty(key);
+                await CacheAdapter.Empty(key).ConfigureAwait(false);
                 CacheAdapter.Add(key, data, TimeSpan.FromDays(ts));
             }
         }
@@ -80,7 +80,7 @@ public static class Function
     {
         try
         {
-            return new System.Net.NetworkInformation.Ping().Send(website).Status == System.Net.NetworkInformation.IPStatus.Success;
+            return new System.Net.NetworkInformation.Ping().Send(new System.Uri(website).Host).Status == System.Net.NetworkInformation.IPStatus.Success;
         }
         catch (Exception)
         {
@@ -269,7 +269,7 @@ public static class Function
             {
                 // The market scheme needs a store app installed. Without one, the web search below
                 // is used instead.
-                var uri = Android.Net.Uri.Parse("market://pub:braritor");
+                var uri = Android.Net.Uri.Parse("market://search?q=pub:braritor");
                 var goToMarket = new Intent(Intent.ActionView, uri);
                 con?.StartActivity(goToMarket);
             }

@@ -552,9 +552,9 @@ public static class GetJson
                 // Reuses the shared static _adapter field, so this replaces the adapter that
                 // DownloadFeedAsync appends to.
                 _adapter = new RecycleAdapter(context, items, 3, false);
-                recycleview?.SetAdapter(_adapter);
                 (context as Activity)?.RunOnUiThread(() =>
                 {
+                    recycleview?.SetAdapter(_adapter);
                     cardview.Visibility = ViewStates.Visible;
                 });
             }
@@ -768,10 +768,9 @@ public static class GetJson
                     "&fields=nextPageToken,pageInfo/totalResults," +
                     "items(id,snippet(totalReplyCount,topLevelComment/snippet(authorDisplayName,authorProfileImageUrl,authorChannelUrl,textOriginal,likeCount,publishedAt)))",
                     parameterAll)).ConfigureAwait(false);
-            // The response is a one-element list holding the page object. Items are returned only
-            // when it carries a next-page token, so a final page without a token yields an empty
-            // list.
-            if (responseItems is { } && responseItems[0]?.NextPageToken != null)
+            // The response is a one-element list holding the page object. A final page has no
+            // next-page token, which clears the token and so ends the paging.
+            if (responseItems is { Count: > 0 })
             {
                 // The token is kept in a static field, so only one video's comment paging can be
                 // tracked at a time.

@@ -16,7 +16,7 @@ public static class Parser
         TimeSpan.FromMilliseconds(30));
 
 
-    private static readonly Regex HyperlinkRegex = new("\\b(?:https?://|www\\.)\\S+\\b",
+    private static readonly Regex HyperlinkRegex = new("\\b(?:https?://|www\\.)[^\\s\"'<>]+\\b",
         RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture |
         RegexOptions.Compiled | RegexOptions.NonBacktracking,
         TimeSpan.FromMilliseconds(30));
@@ -333,7 +333,7 @@ public static class Parser
                                     try
                                     {
                                         var hy = Regex.Match(hyperlinkMatch.Value, "<a [^>]*>(.*?)</a>",
-                                            RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture |
+                                            RegexOptions.IgnoreCase |
                                             RegexOptions.Compiled | RegexOptions.NonBacktracking,
                                             TimeSpan.FromMilliseconds(20)).Groups[1].Value.AsMemory();
                                         var linky = hyperMatch.Value;

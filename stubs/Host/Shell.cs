@@ -34,6 +34,9 @@ public sealed class Shell
     public static async Task<Shell> StartAsync(string dataDir)
     {
         if (_started != null) return _started;
+        // Callers that wait here (a test runner's threads) must not starve the app's pool work on a machine of few cores.
+        ThreadPool.GetMinThreads(out var workers, out var io);
+        ThreadPool.SetMinThreads(Math.Max(workers, 16), io);
         var web = await global::Web.WebServer.StartAsync();
         using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
         {
@@ -64,6 +67,7 @@ public sealed class Shell
             return r;
         }
         if (Thread.CurrentThread == _main) return Job();
+        _outside = PoolThreadsInUse;
         var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         _jobs.Add(() => { try { done.SetResult(Job()); } catch (Exception e) { done.SetException(e); } });
         return done.Task.GetAwaiter().GetResult();
@@ -107,10 +111,15 @@ public sealed class Shell
         while (Device.RunUntilIdle(end - DateTime.UtcNow, delayed) && (wasBusy || PoolThreadsBusy > 0) && DateTime.UtcNow < end);
     }
 
-    static int PoolThreadsBusy
+    /// Pool threads in use but not by the app (a test runner's own, the caller waiting here), as the command came.
+    static int _outside = int.MaxValue;
+
+    static int PoolThreadsInUse
     {
         get { ThreadPool.GetMaxThreads(out var max, out _); ThreadPool.GetAvailableThreads(out var free, out _); return max - free; }
     }
+
+    static int PoolThreadsBusy => PoolThreadsInUse - (_outside == int.MaxValue ? 0 : _outside);
 
     static string Busy() => (Device.Busy ?? (PoolThreadsBusy > 0 ? $"{PoolThreadsBusy} pool thread(s) running" : null)) is { } b
         ? $"\n(not idle after {IdleLimit.TotalSeconds:0} s: {b})" : "";
@@ -181,8 +190,9 @@ public sealed class Shell
             case "errors":
                 return Lines(Device.TakeErrors().Select(e => $"{e.Type}: {e.Message}" + (e.Frame.Length > 0 ? $"\n    at {e.Frame}" : "") + (e.Uncaught ? " (uncaught)" : "")));
             case "open": Device.OpenUrl(Arg(0, "open URL")); return "ok";
-            case "offline": Device.Online = false; return "ok";
-            case "online": Device.Online = true; return "ok";
+            // Off line, requests fail as on a phone: the proxy every new HttpClient takes points at a closed local port.
+            case "offline": HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9"); Device.Online = false; return "ok";
+            case "online": HttpClient.DefaultProxy = new WebProxy(_started.Web.ProxyAddress); Device.Online = true; return "ok";
             default: throw new CommandError($"unknown command '{cmd}' (screen, tap, type, search, menu, nav, back, end, pull, page, swipe, seek, dialog, log, errors, open, offline, online, work, wait, quit)");
         }
     }

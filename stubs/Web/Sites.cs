@@ -35,7 +35,7 @@ internal sealed class Sites
     {
         _yt = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "youtube.json")));
         _scores = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "scores.json")));
-        // Each video gets its "threads" count of comment threads; authors, texts and reply counts follow from the indices.
+        // Each video gets its "threads" count of comment threads; authors, texts and reply counts (every 7th thread: two pages of 5) follow from the indices.
         var names = _yt["commenters"]!.AsArray().Select(n => (string)n).ToArray();
         var texts = _yt["texts"]!.AsArray().Select(n => (string)n).ToArray();
         var v = 0;
@@ -48,7 +48,7 @@ internal sealed class Sites
             {
                 var top = new Comment($"Ugz{v:D2}{k:D3}StandIn4AaABAg", id, names[(k + v) % names.Length], texts[(2 * k + v) % texts.Length],
                     (7 * k + 3 * v) % 40, at.AddMinutes(97 * (k + 1)), null);
-                var replies = Enumerable.Range(0, k % 3).Select(r => new Comment($"{top.Id}.StandIn{r:D2}", id,
+                var replies = Enumerable.Range(0, k % 7 == 6 ? 7 : k % 3).Select(r => new Comment($"{top.Id}.StandIn{r:D2}", id,
                     names[(k + r + 1 + v) % names.Length], texts[(k + r + v + 3) % texts.Length], r, top.At.AddMinutes(30 * (r + 1)), top.Id)).ToList();
                 var thread = new Thread(top, replies);
                 list.Add(thread);

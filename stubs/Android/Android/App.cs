@@ -23,7 +23,6 @@ namespace Android.App
         public Window Window => _window ??= new Window(this);
         public Application Application => Device.Application;
         public bool IsFinishing { get; internal set; }
-        public bool IsDestroyed => State == Life.Destroyed;
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public virtual MenuInflater MenuInflater => new(this);
         public string Title { get => _title; set { _title = value; OnTitleChanged(value); } }
@@ -42,7 +41,6 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
         protected virtual void OnPostResume() { }
@@ -58,7 +56,7 @@ namespace Android.App
             switch (to)
             {
                 case Life.Created: OnCreate(saved); break;
-                case Life.Started: if (State == Life.Stopped) OnRestart(); OnStart(); if (State == Life.Created) OnPostCreate(saved); break;
+                case Life.Started: OnStart(); if (State == Life.Created) OnPostCreate(saved); break;
                 case Life.Resumed: OnResume(); OnPostResume(); break;
                 case Life.Paused: OnPause(); break;
                 case Life.Stopped: OnStop(); break;
@@ -140,23 +138,18 @@ namespace Android.App
     {
         Window _window;
         bool _created, _cancelable = true;
-        IDialogInterfaceOnDismissListener _onDismiss;
-        IDialogInterfaceOnCancelListener _onCancel;
 
         public Dialog(Context context) { Context = context; }
         public Dialog(Context context, int themeResId) { Context = context; }
         public Context Context { get; }
         public Window Window => _window ??= new Window(Context);
         public bool IsShowing { get; private set; }
-        public event EventHandler ShowEvent, DismissEvent, CancelEvent;
+        public event EventHandler DismissEvent;
 
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(int layoutResID) => Window.SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, Window.Content, false));
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
         public void SetCancelable(bool flag) => _cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) { }
-        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => _onDismiss = listener;
-        public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => _onCancel = listener;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -170,7 +163,6 @@ namespace Android.App
             IsShowing = true;
             Window.Shown = true;
             Device.Shown.Add(this);
-            ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void Dismiss()
@@ -181,15 +173,9 @@ namespace Android.App
             Device.Shown.Remove(this);
             OnStop();
             DismissEvent?.Invoke(this, EventArgs.Empty);
-            _onDismiss?.OnDismiss(this);
         }
 
-        public virtual void Cancel()
-        {
-            CancelEvent?.Invoke(this, EventArgs.Empty);
-            _onCancel?.OnCancel(this);
-            Dismiss();
-        }
+        public virtual void Cancel() => Dismiss();
 
         public virtual void OnBackPressed() { if (_cancelable) Cancel(); }
     }

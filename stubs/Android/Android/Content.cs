@@ -11,9 +11,6 @@ namespace Android.Content
     {
         protected Context() { }
         protected Context(nint javaReference, Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public const string ConnectivityService = "connectivity";
-        public const string NotificationService = "notification";
-
         public virtual Context ApplicationContext => Device.Application ?? App.Application.Context;
         public virtual string PackageName => Microsoft.Maui.ApplicationModel.AppInfo.PackageName;
         public Res.Resources Resources => Res.Resources.Instance;
@@ -25,12 +22,6 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => StartActivity(intent, null);
         public virtual void StartActivity(Intent intent, Bundle options) => Device.StartActivity(this, intent);
         public virtual PM.Permission CheckSelfPermission(string permission) => PM.Permission.Granted;
-        public virtual Java.Lang.Object GetSystemService(string name) => name switch
-        {
-            ConnectivityService => new Android.Net.ConnectivityManager(),
-            NotificationService => new App.NotificationManager(),
-            _ => null,
-        };
     }
 
     public partial class ContextWrapper : Context
@@ -48,7 +39,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        ClearTask = 0x00008000, NoAnimation = 0x00010000, ReorderToFront = 0x00020000, ClearTop = 0x04000000,
+        ClearTask = 0x00008000, ClearTop = 0x04000000,
         NewTask = 0x10000000, SingleTop = 0x20000000, NoHistory = 0x40000000,
     }
 
@@ -57,16 +48,12 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
-        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraIntent = "android.intent.extra.INTENT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 
         readonly Bundle _extras = new();
         readonly List<string> _categories = new();
@@ -74,43 +61,24 @@ namespace Android.Content
         public Intent(string action) { Action = action; }
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Type type) { Component = type; }
-        public Intent(Intent o)
-        {
-            Action = o.Action; Data = o.Data; Type = o.Type; Flags = o.Flags; Component = o.Component;
-            _extras = new Bundle(o._extras); _categories.AddRange(o._categories);
-        }
 
         /// The app class the intent names (explicit intent), or null.
         public Type Component { get; set; }
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
-        public string DataString => Data?.ToString();
         public string Type { get; set; }
         public ActivityFlags Flags { get; set; }
         public ICollection<string> Categories => _categories;
         public Bundle Extras => _extras;
 
         public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetClass(Context packageContext, Type type) { Component = type; return this; }
-        public Intent SetPackage(string packageName) { Package = packageName; return this; }
-        public string Package { get; set; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddCategory(string category) { _categories.Add(category); return this; }
         public Intent PutExtra(string name, string value) { _extras.PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { _extras.PutInt(name, value); return this; }
-        public Intent PutExtra(string name, bool value) { _extras.PutBoolean(name, value); return this; }
-        public Intent PutExtra(string name, long value) { _extras.PutLong(name, value); return this; }
-        public Intent PutExtra(string name, string[] value) { Put(name, value); return this; }
-        public Intent PutExtra(string name, Intent value) { Put(name, value); return this; }
-        public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) Put(k, extras.Get(k)); return this; }
-        void Put(string name, object value) => _extras.Put(name, value);
+        public Intent PutExtra(string name, Intent value) { _extras.Put(name, value); return this; }
         public string GetStringExtra(string name) => _extras.GetString(name);
-        public int GetIntExtra(string name, int defaultValue) => _extras.GetInt(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetBoolean(name, defaultValue);
-        public bool HasExtra(string name) => _extras.ContainsKey(name);
 
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
@@ -121,10 +89,8 @@ namespace Android.Content
             if (Action != null) parts.Add("action=" + Action);
             if (Data != null) parts.Add("data=" + Data);
             if (Type != null) parts.Add("type=" + Type);
-            if (Package != null) parts.Add("package=" + Package);
             if (Component != null) parts.Add("component=" + Component.Name);
-            foreach (var k in _extras.KeySet())
-                parts.Add($"{k}={(_extras.Get(k) is string[] a ? string.Join(",", a) : _extras.Get(k))}");
+            foreach (var k in _extras.KeySet()) parts.Add($"{k}={_extras.Get(k)}");
             return string.Join(" ", parts);
         }
     }
@@ -136,8 +102,6 @@ namespace Android.Content
     }
 
     public partial interface IDialogInterfaceOnClickListener { void OnClick(IDialogInterface dialog, int which); }
-    public partial interface IDialogInterfaceOnDismissListener { void OnDismiss(IDialogInterface dialog); }
-    public partial interface IDialogInterfaceOnCancelListener { void OnCancel(IDialogInterface dialog); }
 
     public enum DialogButtonType { Neutral = -3, Negative = -2, Positive = -1 }
     public enum FileCreationMode { Private = 0, Append = 0x8000 }
@@ -146,11 +110,7 @@ namespace Android.Content
     {
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
-        float GetFloat(string key, float defValue);
         string GetString(string key, string defValue);
-        bool Contains(string key);
-        IDictionary<string, object> All { get; }
         ISharedPreferencesEditor Edit();
     }
 
@@ -158,13 +118,8 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         void Apply();
-        bool Commit();
     }
 
     public partial class ActivityNotFoundException : Java.Lang.RuntimeException
@@ -199,7 +154,6 @@ namespace Android.Content.Res
         public string GetString(int id) => StandIn.Res.String(id);
         public string GetText(int id) => StandIn.Res.String(id);
         public string[] GetTextArray(int id) => StandIn.Res.Array(id);
-        public string[] GetStringArray(int id) => StandIn.Res.Array(id);
         public Color GetColor(int id) => StandIn.Res.Color(id);
         public Color GetColor(int id, Theme theme) => StandIn.Res.Color(id);
         public Util.DisplayMetrics DisplayMetrics { get; } = new();

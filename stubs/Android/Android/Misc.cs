@@ -1,5 +1,5 @@
-// Stands in for Android.Net, Android.Util and Android.Icu.Text of Mono.Android: Uri, ConnectivityManager (the
-// device's connectivity), display metrics, the runtime exception, number formatting.
+// Stands in for Android.Net, Android.Util and Android.Icu.Text of Mono.Android: Uri, display metrics, the runtime
+// exception, number formatting.
 using StandIn;
 
 namespace Android.Net
@@ -12,22 +12,10 @@ namespace Android.Net
         public static Uri Parse(string uriString) => new(uriString);
         public string Scheme => _uri?.Scheme ?? (_text.IndexOf(':') is var i and > 0 ? _text[..i] : null);
         public string Host => _uri?.Host is { Length: > 0 } h ? h : null;
-        public string Path => _uri != null ? (_uri.IsFile || _uri.AbsolutePath.Length > 0 ? System.Uri.UnescapeDataString(_uri.AbsolutePath) : null) : _text;
-        public string LastPathSegment => Path?.Split('/', StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
-        public string GetQueryParameter(string key) =>
-            _uri?.Query.TrimStart('?').Split('&').Select(p => p.Split('=', 2)).FirstOrDefault(p => p[0] == key) is { } kv
-                ? System.Uri.UnescapeDataString(kv.ElementAtOrDefault(1) ?? "") : null;
+        /// As Android's: "" when nothing follows the authority ("https://host"), where System.Uri says "/".
+        public string Path => _uri != null ? (_uri.IsFile || _uri.AbsolutePath.Length > 0 ? (NoPath ? "" : System.Uri.UnescapeDataString(_uri.AbsolutePath)) : null) : _text;
+        bool NoPath => !_uri.IsFile && _text.IndexOf("//", StringComparison.Ordinal) is var a and >= 0 && _text.IndexOf('/', a + 2) < 0;
         public override string ToString() => _text;
-    }
-
-    public partial class ConnectivityManager : Java.Lang.Object
-    {
-        public NetworkInfo ActiveNetworkInfo => Device.Online ? new NetworkInfo() : null;
-    }
-
-    public partial class NetworkInfo : Java.Lang.Object
-    {
-        public bool IsConnected => Device.Online;
     }
 }
 

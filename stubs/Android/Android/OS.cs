@@ -1,4 +1,4 @@
-// Stands in for Android.OS of Mono.Android: Bundle, Build, Handler/Looper on the device's main looper, CountDownTimer.
+// Stands in for Android.OS of Mono.Android: Bundle, Build, CountDownTimer on the device's looper.
 using StandIn;
 
 namespace Android.OS
@@ -7,23 +7,14 @@ namespace Android.OS
     {
         readonly Dictionary<string, object> _map = new();
         public Bundle() { }
-        public Bundle(Bundle other) { if (other != null) foreach (var kv in other._map) _map[kv.Key] = kv.Value; }
         internal void Put(string key, object value) => _map[key] = value;
         public void PutString(string key, string value) => _map[key] = value;
         public void PutInt(string key, int value) => _map[key] = value;
-        public void PutBoolean(string key, bool value) => _map[key] = value;
-        public void PutLong(string key, long value) => _map[key] = value;
         public string GetString(string key) => _map.GetValueOrDefault(key) as string;
-        public string GetString(string key, string defaultValue) => _map.GetValueOrDefault(key) as string ?? defaultValue;
         public int GetInt(string key) => GetInt(key, 0);
         public int GetInt(string key, int defaultValue) => _map.GetValueOrDefault(key) is int i ? i : defaultValue;
-        public bool GetBoolean(string key) => GetBoolean(key, false);
-        public bool GetBoolean(string key, bool defaultValue) => _map.GetValueOrDefault(key) is bool b ? b : defaultValue;
-        public long GetLong(string key) => _map.GetValueOrDefault(key) is long l ? l : 0;
-        public bool ContainsKey(string key) => _map.ContainsKey(key);
         public ICollection<string> KeySet() => _map.Keys;
         public object Get(string key) => _map.GetValueOrDefault(key);
-        public int Size() => _map.Count;
         public override string ToString() => "{" + string.Join(", ", _map.Select(kv => $"{kv.Key}={kv.Value}")) + "}";
     }
 
@@ -38,21 +29,6 @@ namespace Android.OS
             public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake;
             public static string Release => "14";
         }
-    }
-
-    public sealed partial class Looper : Java.Lang.Object
-    {
-        public static Looper MainLooper { get; } = new();
-        public static Looper MyLooper() => Device.IsMainThread ? MainLooper : null;
-    }
-
-    public partial class Handler : Java.Lang.Object
-    {
-        public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { Device.Post(action); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { Device.Post(action, delayMillis); return true; }
-        public void RemoveCallbacks(Action action) => Device.RemoveCallbacks(action);
     }
 
     public abstract partial class CountDownTimer : Java.Lang.Object

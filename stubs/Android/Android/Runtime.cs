@@ -11,7 +11,6 @@ namespace Android.Runtime
         public string Name { get; }
         public string Signature { get; }
         public string Connector { get; }
-        public bool DoNotGenerateAcw { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]

@@ -45,8 +45,6 @@ namespace Android.Views
         public bool NestedScrollingEnabled { get; set; }
         public float PivotX { get; set; }
         public float PivotY { get; set; }
-        public float TranslationX { get; set; }
-        public bool IsFocused { get; private set; }
         /// The background the code or layout set: "#aarrggbb" or a resource name (stand-in state).
         public string Background { get; private set; }
 
@@ -77,21 +75,11 @@ namespace Android.Views
         }
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
-        public void SetOnClickListener(IOnClickListener l) => _onClick = l;
-        IOnClickListener _onClick;
         public virtual bool PerformClick()
         {
             if (!Enabled) return false;
             Click?.Invoke(this, EventArgs.Empty);
-            _onClick?.OnClick(this);
-            return Click != null || _onClick != null;
-        }
-        public bool PerformLongClick()
-        {
-            var e = new LongClickEventArgs(true);
-            LongClick?.Invoke(this, e);
-            return LongClick != null && e.Handled;
+            return Click != null;
         }
 
         public T FindViewById<T>(int id) where T : View
@@ -105,12 +93,10 @@ namespace Android.Views
         public void SetBackgroundColor(Color color) { CheckThread(); Background = "#" + color.ToArgb().ToString("x8"); }
         public void SetBackgroundResource(int resid) { CheckThread(); Background = Res.Name(resid); }
         public bool Post(Action action) { Device.Post(action); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { Device.Post(action, delayMillis); return true; }
-        public bool RequestFocus() { IsFocused = true; return true; }
-        public void ClearFocus() => IsFocused = false;
+        public bool RequestFocus() => true;
+        public void ClearFocus() { }
         public virtual bool CanScrollHorizontally(int direction) => false;
         public void StartAnimation(Animation animation) { Animation = animation; animation?.Run(); }
-        public void ClearAnimation() => Animation = null;
 
         /// Stand-in: the view as the host prints it: type, #id, then its state (text, checked, image...).
         public string Describe()
@@ -134,8 +120,6 @@ namespace Android.Views
         protected virtual void OnFinishInflate() { }
         internal void FinishInflate() => OnFinishInflate();
 
-        public partial interface IOnClickListener { void OnClick(View v); }
-        public partial class LongClickEventArgs(bool handled) : EventArgs { public bool Handled { get; set; } = handled; }
     }
 
     [Android.Runtime.Register("android/view/ViewGroup")]
@@ -158,7 +142,6 @@ namespace Android.Views
             if (index < 0 || index > _children.Count) _children.Add(child); else _children.Insert(index, child);
         }
         public virtual void RemoveView(View view) { CheckThread(); if (_children.Remove(view)) view.Parent = null; }
-        public virtual void RemoveViewAt(int index) => RemoveView(_children[index]);
         public virtual void RemoveAllViews() { CheckThread(); foreach (var c in _children) c.Parent = null; _children.Clear(); }
         public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) => (Parent as IViewParent)?.RequestDisallowInterceptTouchEvent(disallowIntercept);
         /// Stand-in: the layout params this group gives a child (its own LayoutParams class).
@@ -183,11 +166,6 @@ namespace Android.Views
         public partial class MarginLayoutParams : LayoutParams
         {
             public MarginLayoutParams(int width, int height) : base(width, height) { }
-            public int LeftMargin { get; set; }
-            public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
-            public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
         }
     }
 
@@ -216,14 +194,8 @@ namespace Android.Views
         public bool Shown { get; internal set; }
         public void SetContentView(View view) { Content.RemoveAllViews(); Content.AddView(view); }
         public T FindViewById<T>(int id) where T : View => DecorView.FindViewById<T>(id);
-        public void SetStatusBarColor(Color color) { }
-        public void AddFlags(WindowManagerFlags flags) { }
-        public void ClearFlags(WindowManagerFlags flags) { }
-        public void SetSoftInputMode(SoftInput mode) { }
     }
 
-    [Flags] public enum WindowManagerFlags { Fullscreen = 0x400, KeepScreenOn = 0x80, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
-    [Flags] public enum SoftInput { AdjustResize = 0x10, AdjustPan = 0x20, StateHidden = 0x2 }
 
     public partial class ContextThemeWrapper : ContextWrapper
     {
@@ -247,7 +219,7 @@ namespace Android.Views
         public void Inflate(int menuRes, IMenu menu) => Inflater.InflateMenu(_context, menuRes, menu);
     }
 
-    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+    [Flags] public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
 
     public partial interface IMenu
     {
@@ -257,7 +229,6 @@ namespace Android.Views
         IMenuItem GetItem(int index);
         int Size();
         void Clear();
-        void RemoveItem(int id);
     }
 
     public partial interface ISubMenu : IMenu { IMenuItem Item { get; } }
@@ -272,7 +243,6 @@ namespace Android.Views
         bool IsCheckable { get; }
         bool IsEnabled { get; }
         bool IsActionViewExpanded { get; }
-        int IconResource { get; }
         View ActionView { get; }
         bool HasSubMenu { get; }
         ISubMenu SubMenu { get; }

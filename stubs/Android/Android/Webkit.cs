@@ -42,12 +42,6 @@ namespace Android.Webkit
             Device.Post(() => client.OnPageFinished(this, url));
         }
 
-        /// Stand-in: a link on the page is followed (asks the client first, as the engine does).
-        public void FollowLink(string url)
-        {
-            if (!_client.ShouldOverrideUrlLoading(this, new WebResourceRequest(url))) LoadUrl(url);
-        }
-
         protected internal override string DescribeState()
         {
             if (Data == null) return Url != null ? $"[{Url}]" : null;
@@ -86,13 +80,5 @@ namespace Android.Webkit
         public virtual void OnPageFinished(WebView view, string url) { }
     }
 
-    public partial interface IWebResourceRequest
-    {
-        Android.Net.Uri Url { get; }
-    }
-
-    sealed class WebResourceRequest(string url) : Java.Lang.Object, IWebResourceRequest
-    {
-        public Android.Net.Uri Url { get; } = Android.Net.Uri.Parse(url);
-    }
+    public partial interface IWebResourceRequest { }
 }

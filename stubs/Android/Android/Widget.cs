@@ -28,14 +28,12 @@ namespace Android.Widget
         string _text = "", _error;
         Color? _color;
         public TextView(Context context) : base(context) { }
-        public string Text { get => _text; set { CheckThread(); var old = _text; _text = value ?? ""; if (old != _text) TextChanged?.Invoke(this, new Text.TextChangedEventArgs(_text)); } }
+        // A change of text hides the error shown (TextView.hideErrorIfUnchanged).
+        public string Text { get => _text; set { CheckThread(); if (_text != (value ?? "")) _error = null; _text = value ?? ""; } }
         public string Hint { get; set; }
         public Typeface Typeface { get; private set; }
         public ColorStateList CompoundDrawableTintList { get; set; }
-        public Color? TextColor => _color;
         public string Error => _error;
-        public event EventHandler<Text.TextChangedEventArgs> TextChanged;
-        public void SetText(int resid) => Text = Res.String(resid);
         public void SetTypeface(Typeface tf, TypefaceStyle style) { CheckThread(); Typeface = tf; }
         public void SetTextColor(Color color) { CheckThread(); _color = color; }
         public void SetError(string error, Drawable icon) { CheckThread(); _error = error; }
@@ -95,7 +93,20 @@ namespace Android.Widget
     }
 
     [Register("android/widget/ToggleButton")]
-    public partial class ToggleButton : CompoundButton { public ToggleButton(Context context) : base(context) { } }
+    public partial class ToggleButton : CompoundButton
+    {
+        public ToggleButton(Context context) : base(context) { Text = TextOff; }
+        public string TextOn { get; set; } = "ON";
+        public string TextOff { get; set; } = "OFF";
+        internal override void OnChecked() => Text = Checked ? TextOn : TextOff;
+        protected internal override void OnInflate(Attrs a)
+        {
+            base.OnInflate(a);
+            if (a["textOn"] != null) TextOn = a.Text("textOn");
+            if (a["textOff"] != null) TextOff = a.Text("textOff");
+            OnChecked();
+        }
+    }
 
     [Register("android/widget/ImageView")]
     public partial class ImageView : View
@@ -106,8 +117,6 @@ namespace Android.Widget
         public string ImageSource { get => _source; set { CheckThread(); _source = value; } }
         public ColorStateList ImageTintList { get; set; }
         public void SetImageResource(int resId) => ImageSource = Res.Kind(resId)?.ToLowerInvariant() + "/" + Res.Name(resId);
-        public void SetImageDrawable(Drawable drawable) => ImageSource = drawable?.Source;
-        public void SetImageBitmap(Bitmap bm) => ImageSource = bm?.Source;
         protected internal override void OnInflate(Attrs a)
         {
             base.OnInflate(a);
@@ -125,7 +134,6 @@ namespace Android.Widget
         int _progress;
         public ProgressBar(Context context) : base(context) { }
         public int Max { get; set; } = 100;
-        public bool Indeterminate { get; set; }
         public virtual int Progress { get => _progress; set { CheckThread(); var v = Math.Clamp(value, 0, Max); if (v == _progress) return; _progress = v; OnProgress(false); } }
         internal void SetProgressFromUser(int value) { var v = Math.Clamp(value, 0, Max); if (v == _progress) return; _progress = v; OnProgress(true); }
         internal virtual void OnProgress(bool fromUser) { }
@@ -139,7 +147,7 @@ namespace Android.Widget
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
         public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
         public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
-        internal override void OnProgress(bool fromUser) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+        internal override void OnProgress(bool fromUser) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress));
         /// Stand-in: the user drags the bar to value.
         public void Seek(int value)
         {
@@ -149,11 +157,10 @@ namespace Android.Widget
         }
         protected internal override string DescribeState() => $"{Progress}/{Max} " + base.DescribeState();
 
-        public partial class ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) : EventArgs
+        public partial class ProgressChangedEventArgs(SeekBar seekBar, int progress) : EventArgs
         {
             public SeekBar SeekBar { get; } = seekBar;
             public int Progress { get; } = progress;
-            public bool FromUser { get; } = fromUser;
         }
         public partial class StartTrackingTouchEventArgs(SeekBar seekBar) : EventArgs { public SeekBar SeekBar { get; } = seekBar; }
         public partial class StopTrackingTouchEventArgs(SeekBar seekBar) : EventArgs { public SeekBar SeekBar { get; } = seekBar; }
@@ -218,8 +225,4 @@ namespace Android.Widget
 namespace Android.Text
 {
     public partial interface ISpanned { }
-    public partial class TextChangedEventArgs(string text) : EventArgs
-    {
-        public IEnumerable<char> Text { get; } = text;
-    }
 }

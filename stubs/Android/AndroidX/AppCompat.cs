@@ -212,10 +212,19 @@ namespace AndroidX.AppCompat.App
         public static int DefaultNightMode { get; set; } = -100;
     }
 
-    // The toggle only draws the drawer indicator (menu icon / arrow): nothing the stand-in shows.
+    // The toggle draws the drawer indicator (nothing the stand-in shows) and makes the toolbar's navigation button (here a
+    // tap on the toolbar) open or close the drawer.
     public partial class ActionBarDrawerToggle : Java.Lang.Object, DrawerLayout.IDrawerListener
     {
-        public ActionBarDrawerToggle(Android.App.Activity activity, DrawerLayout drawerLayout, Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes) { }
+        public ActionBarDrawerToggle(Android.App.Activity activity, DrawerLayout drawerLayout, Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
+        {
+            if (toolbar != null)
+                toolbar.Click += (_, _) =>
+                {
+                    if (drawerLayout.IsDrawerOpen((int)GravityFlags.Start)) drawerLayout.CloseDrawer((int)GravityFlags.Start);
+                    else drawerLayout.OpenDrawer((int)GravityFlags.Start);
+                };
+        }
         public void SyncState() { }
         public void OnDrawerOpened(View drawerView) { }
         public void OnDrawerClosed(View drawerView) { }

@@ -61,6 +61,10 @@ namespace AndroidX.RecyclerView.Widget
 
         protected internal virtual void AddRow(ViewHolder holder) => AddView(holder.ItemView);
 
+        // A grid shows its columns (and whether a lookup sizes items), as the eye sees them.
+        protected internal override string DescribeState() => Layout is GridLayoutManager { Span: > 1 } g
+            ? ($"({g.Span} columns{(g.Lookup != null ? ", spans by item" : "")}) " + base.DescribeState()).TrimEnd() : base.DescribeState();
+
         /// Stand-in (host): the user swipes row position away. The touch goes to the item touch listeners first;
         /// then an attached ItemTouchHelper calls its callback's OnSwiped. False when nothing took the swipe.
         public bool SwipeRow(int position)
@@ -122,8 +126,9 @@ namespace AndroidX.RecyclerView.Widget
 
     public partial class GridLayoutManager : LinearLayoutManager
     {
-        public GridLayoutManager(Context context, int spanCount) : base(context) { }
-        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { }
+        public GridLayoutManager(Context context, int spanCount) : base(context) { Span = spanCount; }
+        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { Span = spanCount; }
+        internal readonly int Span;
         internal SpanSizeLookup Lookup;
         public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) => Lookup = spanSizeLookup;
 

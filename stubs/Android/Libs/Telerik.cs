@@ -27,9 +27,11 @@ namespace Com.Telerik.Widget.List
         /// Stand-in (host `pull`): the user pulls the list down to refresh. False when nothing refreshes.
         public bool PullToRefresh() => _behaviors.OfType<SwipeRefreshBehavior>().ToList().Count(b => b.Refresh()) > 0;
 
-        // Rows change at the next frame on the main thread, as a posted layout pass does on a phone.
+        // Rows change at the next frame on the main thread, as a posted layout pass does on a phone; the notify
+        // asking for it is refused off that thread, as the list's layout request is there.
         internal void RequestRebind()
         {
+            CheckThread();
             if (_framePosted) return;
             _framePosted = true;
             StandIn.Device.Post(() => { _framePosted = false; Rebind(); }, 16);

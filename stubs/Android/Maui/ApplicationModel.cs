@@ -33,7 +33,6 @@ namespace Microsoft.Maui.ApplicationModel
 
         public static string PackageName => Manifest.Attribute("package")?.Value ?? Res.App?.GetName().Name;
         public static string VersionString => Android(Manifest, "versionName") ?? "1.0";
-        public static string BuildString => Android(Manifest, "versionCode") ?? "1";
         public static string Name => Res.Text(Android(Manifest.Element("application"), "label") ?? "@string/app_name");
     }
 
@@ -121,7 +120,6 @@ namespace Microsoft.Maui.Storage
     public static partial class FileSystem
     {
         public static string AppDataDirectory => Directory.CreateDirectory(Path.Combine(Device.DataDir, "files")).FullName;
-        public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(Device.DataDir, "cache")).FullName;
     }
 }
 
@@ -148,7 +146,6 @@ namespace Microsoft.Maui.Devices
 
     public static partial class DeviceDisplay
     {
-        public static DisplayInfo MainDisplayInfo => new(DisplayOrientation.Portrait);
         public static event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged;
     }
 }

@@ -92,15 +92,13 @@ namespace StandIn
         public static bool RunUntilIdle(TimeSpan limit, bool includeDelayed = true)
         {
             var end = Now + (long)limit.TotalMilliseconds;
-            long quietSince = -1, completed = -1;
+            long quietSince = -1;
             while (Now < end)
             {
                 if (RunOne()) { quietSince = -1; continue; }
                 bool pending;
                 lock (Gate) pending = Queue.Exists(i => i.Due <= (includeDelayed ? end : Now));
-                var done = ThreadPool.CompletedWorkItemCount;
-                var busy = pending || Busy != null || done != completed;
-                completed = done;
+                var busy = pending || Busy != null;
                 if (busy) quietSince = -1;
                 else if (quietSince < 0) quietSince = Now;
                 else if (Now - quietSince >= 200) return true;

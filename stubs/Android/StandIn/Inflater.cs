@@ -29,7 +29,6 @@ namespace StandIn
                 => (int)(s.EndsWith("dp") || s.EndsWith("dip") ? f * 2.625f : f),
             _ => ViewGroup.LayoutParams.WrapContent,
         };
-        public IEnumerable<XElement> Children => _e.Elements();
     }
 
     public static partial class Inflater
@@ -118,6 +117,7 @@ namespace StandIn
             if (a.Bool("visible") is { } v) item.SetVisible(v);
             if (a.Bool("enabled") is { } en) item.SetEnabled(en);
             if (a.Bool("checkable") ?? checkable is "single" or "all") item.SetCheckable(true);
+            if (checkable == "single" && item is MenuItem mi) mi.Exclusive = true;
             if (a.Bool("checked") is { } ch) item.SetChecked(ch);
             if (a["showAsAction"] is { } show)
                 item.SetShowAsAction(show.Split('|').Aggregate(ShowAsAction.Never, (s, p) => s | p switch
@@ -144,8 +144,8 @@ namespace StandIn
         /// Stand-in: called when an item is checked, so single-choice groups uncheck the others.
         internal void Checked(MenuItem item)
         {
-            if (item.GroupId == 0) return;
-            foreach (var i in _items) if (i != item && i.GroupId == item.GroupId && i.IsChecked) i.SetCheckedQuiet(false);
+            if (!item.Exclusive) return;
+            foreach (var i in _items) if (i != item && i.Exclusive && i.GroupId == item.GroupId && i.IsChecked) i.SetCheckedQuiet(false);
         }
         public virtual IMenuItem Add(int groupId, int itemId, int order, string title)
         {
@@ -154,8 +154,6 @@ namespace StandIn
             _items.Insert(at + 1, item);
             return item;
         }
-        public IMenuItem Add(string title) => Add(0, 0, 0, title);
-        public IMenuItem Add(int titleRes) => Add(0, 0, 0, Res.String(titleRes));
         public virtual ISubMenu AddSubMenu(int groupId, int itemId, int order, string title)
         {
             var item = (MenuItem)Add(groupId, itemId, order, title);
@@ -174,8 +172,6 @@ namespace StandIn
         public IMenuItem GetItem(int index) => _items[index];
         public int Size() => _items.Count;
         public void Clear() => _items.Clear();
-        public void RemoveItem(int id) => _items.RemoveAll(i => i.ItemId == id);
-        public bool HasVisibleItems => _items.Any(i => i.IsVisible);
     }
 
     public partial class MenuItem : Java.Lang.Object, IMenuItem
@@ -196,17 +192,18 @@ namespace StandIn
         public bool IsCheckable { get; private set; }
         public bool IsEnabled { get; private set; } = true;
         public bool IsActionViewExpanded { get; private set; }
-        public int IconResource { get; private set; }
         public ShowAsAction ShowAsAction { get; private set; }
         public View ActionView { get; private set; }
         public bool HasSubMenu => SubMenu != null;
         public ISubMenu SubMenu { get; internal set; }
-        public IMenuItem SetIcon(int iconRes) { IconResource = iconRes; return this; }
+        public IMenuItem SetIcon(int iconRes) => this;
         public IMenuItem SetTitle(int title) => SetTitle(Res.String(title));
         public IMenuItem SetTitle(string title) { TitleFormatted = title; return this; }
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
         public IMenuItem SetChecked(bool @checked) { _checked = @checked; if (@checked) _menu.Checked(this); return this; }
         internal void SetCheckedQuiet(bool @checked) => _checked = @checked;
+        /// Stand-in: one of a single-choice group (checkableBehavior="single"), whatever the group's id.
+        internal bool Exclusive { get; set; }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
         public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
         public IMenuItem SetActionView(View view) { ActionView = view; return this; }

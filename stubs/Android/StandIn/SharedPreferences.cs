@@ -42,11 +42,7 @@ namespace StandIn
         T Get<T>(string key, T def) { lock (_map) return _map.TryGetValue(key, out var v) && v is T t ? t : def; }
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int GetInt(string key, int defValue) => Get(key, defValue);
-        public long GetLong(string key, long defValue) => Get(key, defValue);
-        public float GetFloat(string key, float defValue) => Get(key, defValue);
         public string GetString(string key, string defValue) => Get(key, defValue);
-        public bool Contains(string key) { lock (_map) return _map.ContainsKey(key); }
-        public IDictionary<string, object> All { get { lock (_map) return new Dictionary<string, object>(_map); } }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         void Save()
@@ -68,27 +64,17 @@ namespace StandIn
         sealed class Editor(SharedPreferences prefs) : Java.Lang.Object, ISharedPreferencesEditor
         {
             readonly Dictionary<string, object> _changes = new();
-            bool _clear;
             ISharedPreferencesEditor Put(string key, object value) { lock (_changes) _changes[key] = value; return this; }
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
-            public ISharedPreferencesEditor Remove(string key) => Put(key, null);
-            public ISharedPreferencesEditor Clear() { _clear = true; return this; }
-            public void Apply() => Commit();
-            public bool Commit()
+            public void Apply()
             {
                 lock (prefs._map)
-                {
-                    if (_clear) prefs._map.Clear();
                     lock (_changes)
                         foreach (var kv in _changes)
                             if (kv.Value == null) prefs._map.Remove(kv.Key); else prefs._map[kv.Key] = kv.Value;
-                }
                 prefs.Save();
-                return true;
             }
         }
     }

@@ -102,7 +102,7 @@ foreach ($site['posts'] as $i => $post) {
             wp_update_post(['ID' => $pid, 'post_content' => str_replace(['%IMG%', '%SRC%'], [$img, $src], $content)]);
         }
     }
-    $want = $i % 3 === 0 ? 1 + $i % 4 : 0;
+    $want = $i === 4 ? 12 : ($i % 3 === 0 ? 1 + $i % 4 : 0); // post 4's fill two pages of the app's 10 comments
     if ($want && !get_comments(['post_id' => $pid, 'count' => true])) {
         $parent = 0;
         for ($k = 0; $k < $want; $k++) {
