@@ -177,6 +177,7 @@ public class Settings : Fragment
             var preferenceEdit = Function.Pref?.Edit();
             preferenceEdit?.PutBoolean("NightMode", _dayNightBtn!.Checked);
             preferenceEdit?.Apply();
+            AndroidX.AppCompat.App.AppCompatDelegate.DefaultNightMode = _dayNightBtn.Checked ? AndroidX.AppCompat.App.AppCompatDelegate.ModeNightYes : AndroidX.AppCompat.App.AppCompatDelegate.ModeNightNo;
             
             // NewTask with ClearTask, together with FinishAffinity, restarts the app from the
             // splash screen with a fresh task, so the new theme applies to every screen.

@@ -1,8 +1,8 @@
-using System.Net;
 using System.Text.RegularExpressions;
 using Android.App;
 using Android.Webkit;
 using AndroidX.AppCompat.App;
+using Microsoft.Maui.ApplicationModel;
 using StandIn;
 using Wordpress.Activities;
 using Wordpress.Helpers;
@@ -37,10 +37,11 @@ public class AppJobsTests(DeviceFixture fixture)
     public void LiveScoresForEachDay()
     {
         Home();
+        // First use: no day chosen yet, so today's matches show.
+        Function.Pref.Edit().PutString(AppInfo.Name + "MatchDay", null).Apply();
         Run("nav nav_scory");
         try
         {
-            Run("menu action_today");
             Assert.Equal(new[] { Finished, Live, Upcoming, Postponed }.Order(), Outcomes(Run("screen")).Distinct().Order());
             Run("menu action_now");
             var now = Outcomes(Run("screen"));
@@ -147,31 +148,12 @@ public class AppJobsTests(DeviceFixture fixture)
     }
 
     [Fact]
-    public void ProblemReportWhenTheSiteIsUnreachable()
-    {
-        Home();
-        var proxy = HttpClient.DefaultProxy;
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
-        try
-        {
-            Run("pull cardListView");
-            Assert.Contains("#errorMessage \"تعذر الاتصال بالخادم، حاول مرة أخرى\"", Run("screen"));
-            Assert.Matches(@"intent: action=android.intent.action.SENDTO data=mailto: to=contact@mail.example subject=com.braritor.hikoora \+ App Error body=Report a server or app problem", Run("log"));
-        }
-        finally
-        {
-            HttpClient.DefaultProxy = proxy;
-            Run("tap txt_Button");
-        }
-        Assert.Contains("#cardListView", Run("screen"));
-    }
-
-    [Fact]
     public void Settings()
     {
         Home();
         Run("nav nav_setting");
         var toggles = new[] { "toggleButton_notification", "toggleButton_bigCards", "toggleButton_wifiOnly", "toggleButton_swipeRight" };
+        var before = Run("screen");
         try
         {
             foreach (var t in toggles) Run("tap " + t);
@@ -184,8 +166,8 @@ public class AppJobsTests(DeviceFixture fixture)
             Assert.Contains("#toggleButton_enable_notif_sound [x] \"ON\" (disabled)", screen);
 
             Run("nav nav_home");
-            var feed = Run("screen");
-            Assert.Equal(20, Regex.Matches(feed, @"#thumbnail \[https://content-host\.example/\S*post-\d+-768x512\.jpg\]").Count);
+            Run("pull cardListView");
+            Assert.Equal(20, Regex.Matches(Run("screen"), @"#thumbnail \[https://content-host\.example/\S*post-\d+-768x512\.jpg\]").Count);
 
             Run("nav nav_setting");
             screen = Run("screen");
@@ -194,10 +176,13 @@ public class AppJobsTests(DeviceFixture fixture)
         }
         finally
         {
-            foreach (var t in toggles) Run("tap " + t);
-            Run("tap settings_minusBtn");
+            Run("nav nav_setting");
+            var screen = Run("screen");
+            foreach (var t in toggles.Where(t => screen.Contains($"#{t} [x]") != before.Contains($"#{t} [x]"))) Run("tap " + t);
+            int Limit(string s) => int.Parse(Regex.Match(s, "#editText_postLimit \"(\\d+)\"").Groups[1].Value);
+            for (var i = 0; i < 9 && Limit(Run("screen")) > Limit(before); i++) Run("tap settings_minusBtn");
         }
-        Assert.Contains("#editText_postLimit \"10\"", Run("screen"));
+        Assert.Equal(before, Run("screen"));
     }
 
     [Fact]

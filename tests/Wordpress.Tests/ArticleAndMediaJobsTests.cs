@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Android.Webkit;
 using StandIn;
@@ -24,6 +25,8 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
     void Home()
     {
         for (var i = 0; i < 5 && OnMain(() => Device.Windows.Count > 0 || Device.TopActivity is not MainActivity); i++) Run("back");
+        // A category's or author's posts stay over the drawer's screens until back closes them.
+        for (var i = 0; i < 3 && Run("screen").Contains("#detailRecyle"); i++) Run("back");
         Run("nav nav_home");
         Run("log");
     }
@@ -79,7 +82,8 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         var url = Regex.Match(Run("log"), @"intent: action=android.intent.action.VIEW data=(https://content-host.example/\?p=\d+) \(browser\)").Groups[1].Value;
         Assert.NotEmpty(url);
         using var http = new HttpClient();
-        Assert.Contains(Gold, await http.GetStringAsync(url));
+        using var post = JsonDocument.Parse(await http.GetStringAsync(url.Replace("?p=", "?rest_route=/wp/v2/posts/")));
+        Assert.Equal(Gold, post.RootElement.GetProperty("title").GetProperty("rendered").GetString());
     }
 
     [Fact]
@@ -164,6 +168,32 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Run("menu comment");
         Assert.Contains("#errorMessage \"لا توجد تعليقات\"", Sheet());
         Home();
+    }
+
+    [Fact]
+    public void CommentsAndVideosOffline()
+    {
+        try
+        {
+            Home();
+            Run("nav nav_video");
+            Run("offline");
+            Run("log");
+            Run("tap txtData 1");
+            Assert.Contains("toast: تأكد من اتصالك بالإنترنت", Run("log"));
+            Assert.DoesNotContain("[VideoPlayer]", Run("screen"));
+
+            Run("online");
+            OpenArticle(Heart);
+            Run("offline");
+            Run("menu comment");
+            Assert.Equal("لا يوجد اتصال بالإنترنت", Texts(Sheet(), "txt_message").Single());
+        }
+        finally
+        {
+            Run("online");
+            Home();
+        }
     }
 
     [Fact]
@@ -280,18 +310,17 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Home();
         Run("nav nav_video");
         Run("tap txtData 1");
-        Assert.Equal(5, Texts(Player(), "Ctv_name").Length);
-        Run("end mAndroidList");
-        Run("end mAndroidList");
+        // A page holds the "posts per page" setting's number of comments (5 before it is set).
+        var page = OnMain(() => Function.Pref.GetInt("PostLimits", 5));
+        Assert.Equal(Math.Min(page, 14), Texts(Player(), "Ctv_name").Length);
+        for (var i = 0; i < 3; i++) Run("end mAndroidList");
         var all = Player();
         Assert.Equal(14, Texts(all, "Ctv_name").Length);
-        Run("end mAndroidList");
-        Assert.Equal(14, Texts(Player(), "Ctv_name").Length);
-        Assert.DoesNotContain("(loading more)", Player());
+        Assert.DoesNotContain("(loading more)", all);
 
         Assert.Equal("7", Texts(all, "Ctv_comment")[0]);
         Run("tap Ctv_comment 1");
-        Assert.Equal(5, Texts(Sheet(), "Ctv_name").Length);
+        Assert.Equal(Math.Min(page, 7), Texts(Sheet(), "Ctv_name").Length);
         Run("end recyclerViewSub");
         Assert.Equal(7, Texts(Sheet(), "Ctv_name").Length);
 

@@ -57,7 +57,7 @@ public class FeedJobsTests(DeviceFixture fixture)
         Assert.Contains("#Splash_name", fixture.Shell.FirstScreen);
         var s = Home();
         Assert.StartsWith("[MainActivity]", s);
-        Assert.Equal(Str(Resource.String.dashboard), Texts(s, "toolbar").Single());
+        Assert.Equal(OnMain(() => Act.Resources.GetTextArray(Resource.Array.tabsTitle)[0].ToString()), Texts(s, "toolbar").Single());
         Assert.Equal(["drawable/ic_cuprun", "drawable/ic_bookmark"], Regex.Matches(s, @"TabView \[([\w/]+)").Select(m => m.Groups[1].Value));
         Assert.Equal(Newest, Texts(s, "itemTitle")[0]);
         // Back from another drawer screen the news screen has its two tabs again.
@@ -297,13 +297,12 @@ public class FeedJobsTests(DeviceFixture fixture)
     [Fact]
     public void SearchThePosts()
     {
-        var s = SearchPosts("الذهب");
-        Assert.Equal("الذهب", Texts(s, "txtProfileName").Single());
-        Assert.Contains(Gold, Texts(s, "itemTitle"));
-        Assert.All(Texts(s[s.IndexOf("#detailRecyle", StringComparison.Ordinal)..], "itemTitle"), t => Assert.Contains("الذهب", t));
+        var s = SearchPosts("أسعار الذهب");
+        Assert.Equal("أسعار الذهب", Texts(s, "txtProfileName").Single());
+        Assert.Equal([Gold], Texts(s[s.IndexOf("#detailRecyle", StringComparison.Ordinal)..], "itemTitle"));
 
         // No result: the page says so, and no problem report is composed.
-        s = SearchPosts("لا يوجد مثل هذا");
+        s = SearchPosts("ققققزززز");
         Assert.Equal(Str(Resource.String.Error_NoData), Texts(s, "errorMessage").Single());
         Assert.DoesNotContain("App Error", Run("log"));
     }

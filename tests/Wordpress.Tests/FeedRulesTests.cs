@@ -151,9 +151,9 @@ public class FeedRulesTests(DeviceFixture fixture)
     }
 
     [Fact]
-    public async Task OfflineTheFeedComesFromTheCacheOrSaysTheConnectionIsLost()
+    public async Task OfflineTheFeedComesFromAnUnexpiredCacheOrSaysTheConnectionIsLost()
     {
-        _ = fixture.Shell;
+        Home();
         var site = GetJson.GetAppUrl(Act).ToString();
         var kept = await CacheAdapter.Get<List<RootObject>>(site);
         try
@@ -163,25 +163,29 @@ public class FeedRulesTests(DeviceFixture fixture)
             var online = Rows(feed).Select(p => p.Id).ToList();
             await CacheRulesTests.Until(async () => (await CacheAdapter.Get<List<RootObject>>(site))?.Select(p => p.Id).SequenceEqual(online) == true);
             fixture.Shell.Run("offline");
-            feed = Feed();
-            await Load(feed, 0, saved: true);
-            Assert.Equal(online, Rows(feed).Select(p => p.Id));
-            await CacheAdapter.Empty(site);
-            feed = Feed();
-            await Load(feed, 0, saved: true);
-            Assert.Null(Rows(feed));
-            Assert.Equal(Act.GetString(Resource.String.Error_LostConnection), Message(feed));
             // The shown feed ends a load-more and a pull at once instead of spinning.
-            Home();
             var rows = FeedCount();
+            Assert.True(rows > 0);
             fixture.Shell.Run("end cardListView");
             fixture.Shell.Run("pull cardListView");
             Assert.Equal(rows, FeedCount());
             Assert.DoesNotMatch("loading|refreshing", FeedState());
+            feed = Feed();
+            await Load(feed, 0, saved: true);
+            Assert.Equal(online, Rows(feed).Select(p => p.Id));
+            // An expired entry is not shown.
+            await CacheAdapter.Empty(site);
+            CacheAdapter.Add(site, Rows(feed), TimeSpan.FromMinutes(-1));
+            await CacheRulesTests.Until(() => CacheAdapter.Exists(site));
+            feed = Feed();
+            await Load(feed, 0, saved: true);
+            Assert.Null(Rows(feed));
+            Assert.Equal(Act.GetString(Resource.String.Error_LostConnection), Message(feed));
         }
         finally
         {
             fixture.Shell.Run("online");
+            await CacheAdapter.Empty(site);
             if (kept != null) await Function.AddToCacheAsync(site, kept, 5);
         }
     }

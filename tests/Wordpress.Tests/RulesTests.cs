@@ -15,7 +15,7 @@ public class RulesTests(DeviceFixture fixture)
     static async Task<string> Body(string title)
     {
         using var http = new HttpClient();
-        var json = await http.GetStringAsync("https://content-host.example/?rest_route=/wp/v2/posts&_fields=title,content&search=" + Uri.EscapeDataString(title));
+        var json = await http.GetStringAsync(Application.Context.GetString(Resource.String.WordpressSiteUrl) + "/?rest_route=/wp/v2/posts&_fields=title,content&search=" + Uri.EscapeDataString(title));
         return JsonDocument.Parse(json).RootElement.EnumerateArray().First(p => p.GetProperty("title").GetProperty("rendered").GetString() == title)
             .GetProperty("content").GetProperty("rendered").GetString();
     }
@@ -23,7 +23,7 @@ public class RulesTests(DeviceFixture fixture)
     [Theory]
     // The site's own bodies: a YouTube oEmbed frame, an image with srcset, a plain image, a link, an Instagram quote.
     [InlineData("المنتخب يستعد لمباراة ودية الأسبوع المقبل", "<iframe src=\"https://www.youtube.com/embed/StandIn-v01\" width=\"960\" height=\"700\"", "feature=oembed")]
-    [InlineData("نصائح للحفاظ على صحة القلب في الشتاء", "<center><img height=\"700\" width=\"960\" src=\"https://content-host.example/wp-content/uploads/content-host.example/", "srcset=")]
+    [InlineData("نصائح للحفاظ على صحة القلب في الشتاء", "<center><img height=\"700\" width=\"960\" src=\"https://content-host.example/wp-content/uploads/", "srcset=")]
     [InlineData("النادي يعلن التعاقد مع مدرب جديد", "post-6.jpg\" /></center><br>", "width=\"1200\"")]
     [InlineData("مهرجان المسرح يكرم رواد الفن", "<a target='_blank' href='https://news.example/?p=9'>الموقع</a>", "<a href=")]
     [InlineData("هاتف ذكي جديد ببطارية تدوم يومين", "<iframe src=\" https://www.instagram.com/p/StandIn10/embed\"", "<blockquote")]
