@@ -71,7 +71,12 @@ namespace Android.App
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) => OnOptionsItemSelected(item);
-        public virtual void InvalidateOptionsMenu() => _menu = null;
+        // The rebuilt menu has new items, so an action view left expanded collapses (as the toolbar does on the rebuild).
+        public virtual void InvalidateOptionsMenu()
+        {
+            for (var i = 0; i < (_menu?.Size() ?? 0); i++) (_menu.GetItem(i) as StandIn.MenuItem)?.Dropped();
+            _menu = null;
+        }
         /// The options menu as OnCreateOptionsMenu/OnPrepareOptionsMenu build it (stand-in: built when asked).
         public IMenu OptionsMenu
         {

@@ -216,6 +216,8 @@ namespace StandIn
             IsActionViewExpanded = true;
             return true;
         }
+        /// Stand-in: the toolbar drops the expanded view of an item its rebuilt menu no longer has (no listener called).
+        internal void Dropped() => IsActionViewExpanded = false;
         public bool CollapseActionView()
         {
             if (!IsActionViewExpanded) return false;
