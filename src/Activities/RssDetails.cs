@@ -292,7 +292,7 @@ public class RssDetails : AppCompatActivity, RssDetails.IDialogDismiss, IOnIniti
                 if (Intent?.GetStringExtra("CategoryId") != null)
                     if (Intent?.GetStringExtra("CategoryId") != "-")
                         GetJson.RelatedPostsAsync(this, _mRelatedRecycler, _mRelatedCard,
-                            Intent?.GetStringExtra("CategoryId"), $"{_mPostId}").ConfigureAwait(false);
+                            Intent?.GetStringExtra("CategoryId"), Intent?.GetStringExtra("PostId")).ConfigureAwait(false);
             }).ContinueWith(_ =>
             {
                 MainThread.BeginInvokeOnMainThread(() =>
