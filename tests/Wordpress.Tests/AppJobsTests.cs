@@ -21,13 +21,7 @@ public class AppJobsTests(DeviceFixture fixture)
 
     T OnMain<T>(Func<T> f) => fixture.Shell.Invoke(f);
 
-    /// Closes what is on top of the news screen and selects the drawer's home item.
-    void Home()
-    {
-        for (var i = 0; i < 5 && OnMain(() => Device.Windows.Count > 0 || Device.TopActivity is not MainActivity); i++) Run("back");
-        Run("nav nav_home");
-        Run("log");
-    }
+    void Home() => fixture.Home();
 
     static string[] Outcomes(string screen) => Regex.Matches(screen, "#OutCome \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 

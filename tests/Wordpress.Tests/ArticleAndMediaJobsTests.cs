@@ -21,15 +21,7 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
 
     T OnMain<T>(Func<T> f) => fixture.Shell.Invoke(f);
 
-    /// Closes what is on top of the news screen and selects the drawer's home item.
-    void Home()
-    {
-        for (var i = 0; i < 5 && OnMain(() => Device.Windows.Count > 0 || Device.TopActivity is not MainActivity); i++) Run("back");
-        // A category's or author's posts stay over the drawer's screens until back closes them.
-        for (var i = 0; i < 3 && Run("screen").Contains("#detailRecyle"); i++) Run("back");
-        Run("nav nav_home");
-        Run("log");
-    }
+    void Home() => fixture.Home();
 
     static string[] Texts(string screen, string id) => Regex.Matches(screen, $"#{id} \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
