@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Android.App;
 using Android.Webkit;
@@ -139,6 +140,35 @@ public class AppJobsTests(DeviceFixture fixture)
         {
             Run("online");
         }
+    }
+
+    [Fact]
+    public void ReportAProblemFromTheErrorPanel()
+    {
+        Home();
+        var limit = OnMain(() => Function.Pref.GetInt("PostLimits", 10));
+        // A posts-per-page value kept as text (not as a number) fails the feed's reload with an unexpected error.
+        Function.Pref.Edit().PutString("PostLimits", "10").Apply();
+        try
+        {
+            Run("pull cardListView");
+            var s = Run("screen");
+            Assert.Contains($"#errorMessage \"{OnMain(() => Device.TopActivity.GetString(Resource.String.Error_RetryConnection))}\"", s);
+            var report = OnMain(() => Device.TopActivity.GetString(Resource.String.Lbl_ReportProblem));
+            Assert.Contains($"#errorMessageBody \"{report}\"", s);
+            Run("log");
+            Run("tap errorMessageBody");
+            var log = Run("log");
+            Assert.Contains("action=android.intent.action.SENDTO data=mailto: to=contact@mail.example subject=com.braritor.hikoora + App Error body=String cannot be cast to Int32", log);
+            Assert.Contains("--Model :", log);
+            Assert.DoesNotContain("#errorMessageBody", Run("screen"));
+        }
+        finally
+        {
+            Function.Pref.Edit().PutInt("PostLimits", limit).Apply();
+        }
+        Run("tap txt_Button");
+        Assert.Contains("#itemTitle", Run("screen"));
     }
 
     [Fact]
@@ -311,5 +341,26 @@ public class AppJobsTests(DeviceFixture fixture)
         {
             Function.Pref.Edit().PutString("ArticleID", newest).Apply();
         }
+    }
+
+    [Fact]
+    public void BackgroundWorkKeepsPostsForAnOfflineStart()
+    {
+        // The phone in the host's own process, launched twice on one data folder: a first launch ever keeps nothing.
+        var data = Path.Combine(Path.GetTempPath(), "wp-tests-" + Guid.NewGuid().ToString("N"));
+        string Launch()
+        {
+            using var host = Process.Start(new ProcessStartInfo("dotnet", [typeof(Host.Shell).Assembly.Location, "--data", data])
+                { RedirectStandardInput = true, RedirectStandardOutput = true });
+            host.StandardInput.Write("work\noffline\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
+            host.StandardInput.Close();
+            var output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output[output.LastIndexOf("> screen", StringComparison.Ordinal)..];
+        }
+        // Each time the work runs, then the phone goes off line and opens the news screen anew. The news screen's first
+        // load keeps a page of 10 posts; on the second launch the work keeps its own page of 5 in its place.
+        Assert.Equal(10, Regex.Matches(Launch(), "#itemTitle").Count);
+        Assert.Equal(5, Regex.Matches(Launch(), "#itemTitle").Count);
     }
 }

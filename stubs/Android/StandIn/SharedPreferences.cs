@@ -39,7 +39,13 @@ namespace StandIn
             }
         }
 
-        T Get<T>(string key, T def) { lock (_map) return _map.TryGetValue(key, out var v) && v is T t ? t : def; }
+        // As on a phone, a value stored under another type is not read as this one: the get throws.
+        T Get<T>(string key, T def)
+        {
+            lock (_map)
+                return !_map.TryGetValue(key, out var v) ? def
+                    : v is T t ? t : throw new Java.Lang.ClassCastException($"{v.GetType().Name} cannot be cast to {typeof(T).Name}");
+        }
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int GetInt(string key, int defValue) => Get(key, defValue);
         public string GetString(string key, string defValue) => Get(key, defValue);
