@@ -18,13 +18,16 @@ public sealed class DeviceFixture : IAsyncLifetime
     public Task DisposeAsync() => Task.CompletedTask;
 
     /// Closes what is on top of the news screen (windows, other activities, a category's or author's posts, which
-    /// stay over the drawer's screens until back closes them) and selects the drawer's home item.
-    public void Home()
+    /// stay over the drawer's screens until back closes them) and selects the drawer's home item; anew, by way of the
+    /// settings, so a new news screen opens (its feed first shows the kept page 1). Gives the screen.
+    public string Home(bool anew = false)
     {
         for (var i = 0; i < 5 && Shell.Invoke(() => StandIn.Device.Windows.Count > 0 || StandIn.Device.TopActivity is not Wordpress.Activities.MainActivity); i++) Shell.Run("back");
         for (var i = 0; i < 3 && Shell.Run("screen").Contains("#detailRecyle"); i++) Shell.Run("back");
+        if (anew) Shell.Run("nav nav_setting");
         Shell.Run("nav nav_home");
         Shell.Run("log");
+        return Shell.Run("screen");
     }
 }
 

@@ -2,7 +2,6 @@ using System.Net;
 using System.Text.RegularExpressions;
 using AndroidX.Fragment.App;
 using StandIn;
-using Wordpress.Activities;
 using Wordpress.Fragments;
 using Wordpress.Helpers;
 using Xunit;
@@ -28,15 +27,7 @@ public class FeedJobsTests(DeviceFixture fixture)
 
     static string[] Texts(string screen, string id) => Regex.Matches(screen, $"#{id} \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
-    /// Closes what is on top, then opens the news screen anew from the drawer (its feed first shows the kept page 1).
-    string Home()
-    {
-        for (var i = 0; i < 5 && OnMain(() => Device.Windows.Count > 0 || Device.TopActivity is not MainActivity); i++) Run("back");
-        Run("nav nav_setting");
-        Run("nav nav_home");
-        Run("log");
-        return Run("screen");
-    }
+    string Home() => fixture.Home(anew: true);
 
     /// The number (from 1) of the feed row titled title.
     static int Row(string screen, string title) => Array.IndexOf(Texts(screen, "itemTitle"), title) + 1;

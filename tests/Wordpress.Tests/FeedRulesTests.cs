@@ -5,7 +5,6 @@ using AndroidX.Fragment.App;
 using Com.Telerik.Widget.List;
 using Facebook.Shimmer;
 using StandIn;
-using Wordpress.Activities;
 using Wordpress.Adapters;
 using Wordpress.Helpers;
 using Wordpress.Models;
@@ -106,11 +105,7 @@ public class FeedRulesTests(DeviceFixture fixture)
         Assert.Equal(Act.GetString(Resource.String.Error_NoData), Message(feed));
     }
 
-    void Home()
-    {
-        for (var i = 0; i < 5 && OnMain(() => Device.Windows.Count > 0 || Device.TopActivity is not MainActivity); i++) fixture.Shell.Run("back");
-        fixture.Shell.Run("nav nav_home");
-    }
+    void Home() => fixture.Home();
 
     string FeedState() => Regex.Match(fixture.Shell.Run("screen"), "RadListView #cardListView.*").Value;
 
