@@ -8,6 +8,7 @@ using Android.Graphics;
 using Android.Views;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Microsoft.Maui.ApplicationModel;
 using Wordpress.Helpers;
@@ -188,13 +189,13 @@ namespace Wordpress.Fragments;
             try
             {
                 // The menu provider is registered on the activity, so the search item belongs to
-                // the activity's toolbar.
+                // the activity's toolbar, while this view is resumed (only on the bookmarks tab).
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     var obj = RequireActivity();
                     var mProvider = new ShowMenu();
 
-                    obj.AddMenuProvider(mProvider);
+                    obj.AddMenuProvider(mProvider, ViewLifecycleOwner, Lifecycle.State.Resumed);
                 });
             }
             catch (Exception e)

@@ -8,6 +8,7 @@ using Android.Widget;
 using AndroidX.Core.Text;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide;
 using Bumptech.Glide.Request;
@@ -604,9 +605,9 @@ public class DetailProfile : Fragment, LoadOnDemandBehavior.ILoadOnDemandListene
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                // Registered without a lifecycle owner, so the provider stays on the activity
-                // after this fragment is gone.
-                RequireActivity().AddMenuProvider(new ShowMenu());
+                // Registered with the view's lifecycle, so the menu is cleared only while this
+                // page is resumed.
+                RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed);
             });
         }
         catch (Exception)

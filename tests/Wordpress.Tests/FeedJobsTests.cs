@@ -2,7 +2,6 @@ using System.Net;
 using System.Text.RegularExpressions;
 using AndroidX.Fragment.App;
 using StandIn;
-using Wordpress.Fragments;
 using Wordpress.Helpers;
 using Xunit;
 
@@ -262,6 +261,9 @@ public class FeedJobsTests(DeviceFixture fixture)
             Assert.Equal([Gold], Texts(Run("screen"), "txtVdTitle"));
             Run("search المنتخب");
             Assert.Equal([Team], Texts(Run("screen"), "txtVdTitle"));
+            // Back on the feed tab, the posts search is offered again.
+            Run("page view_pager 0");
+            Assert.StartsWith("action_search", Run("menu"));
         }
         finally
         {
@@ -269,20 +271,14 @@ public class FeedJobsTests(DeviceFixture fixture)
         }
     }
 
-    /// Opens the search results page as the feed's search submit does (on the news screen the bookmarks tab's menu,
-    /// added after the feed's, replaces the feed's search item) and returns the screen.
+    /// Searches the posts from the feed tab's search item, as a user does, and returns the top results page (the news
+    /// screens made before keep their feed's menu provider, so each of them opens one more page under it).
     string SearchPosts(string query)
     {
         Home();
-        OnMain(() =>
-        {
-            var page = new DetailProfile { Arguments = new Android.OS.Bundle() };
-            page.Arguments.PutString("ProfileID", query);
-            page.Arguments.PutString("ProfileName", query);
-            page.Arguments.PutString("ProfileAdapter", "Search");
-            return Act.SupportFragmentManager.BeginTransaction().Add(Resource.Id.Linear, page, "DetailProfileTag").AddToBackStack(null).Commit();
-        });
-        return Run("screen");
+        Run("search " + query);
+        var s = Run("screen");
+        return s[s.LastIndexOf("#txtProfileName", StringComparison.Ordinal)..];
     }
 
     [Fact]
@@ -291,6 +287,9 @@ public class FeedJobsTests(DeviceFixture fixture)
         var s = SearchPosts("أسعار الذهب");
         Assert.Equal("أسعار الذهب", Texts(s, "txtProfileName").Single());
         Assert.Equal([Gold], Texts(s[s.IndexOf("#detailRecyle", StringComparison.Ordinal)..], "itemTitle"));
+        // Back on the feed, its search is offered again.
+        Run("back");
+        Assert.StartsWith("action_search", Run("menu"));
 
         // No result: the page says so, and no problem report is composed.
         s = SearchPosts("ققققزززز");

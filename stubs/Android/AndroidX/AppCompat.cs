@@ -15,7 +15,11 @@ namespace AndroidX.Core.View
         bool OnMenuItemSelected(IMenuItem menuItem);
     }
 
-    public partial interface IMenuHost { void AddMenuProvider(IMenuProvider provider); }
+    public partial interface IMenuHost
+    {
+        void AddMenuProvider(IMenuProvider provider);
+        void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner, AndroidX.Lifecycle.Lifecycle.State state);
+    }
 }
 
 namespace AndroidX.Activity
@@ -29,6 +33,20 @@ namespace AndroidX.Activity
         public OnBackPressedDispatcher OnBackPressedDispatcher => _dispatcher ??= new OnBackPressedDispatcher(this);
 
         public void AddMenuProvider(IMenuProvider provider) { _providers.Add(provider); InvalidateOptionsMenu(); }
+
+        /// The provider is in the menu while the owner is at state or above; the owner's destruction ends the follow.
+        public void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner, AndroidX.Lifecycle.Lifecycle.State state)
+        {
+            var lifecycle = owner.Lifecycle;
+            void Follow()
+            {
+                if (lifecycle.Current >= state.Value) { if (!_providers.Contains(provider)) AddMenuProvider(provider); }
+                else if (_providers.Remove(provider)) InvalidateOptionsMenu();
+                if (lifecycle.Destroyed) lifecycle.Changed -= Follow;
+            }
+            lifecycle.Changed += Follow;
+            Follow();
+        }
         public override void OnBackPressed() => OnBackPressedDispatcher.OnBackPressed();
 
         public override bool OnCreateOptionsMenu(IMenu menu)

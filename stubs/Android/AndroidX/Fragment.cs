@@ -1,11 +1,39 @@
 // Stands in for AndroidX Fragment: fragments run through their lifecycle by the activity's FragmentManager
-// (transactions, back stack), views put in their container; DialogFragment shown as a window on top.
+// (transactions, back stack), views put in their container; DialogFragment shown as a window on top; the view's
+// lifecycle (AndroidX Lifecycle) that a menu provider can follow.
 using Android.Content;
 using Android.Content.Res;
 using Android.OS;
 using Android.Views;
 using StandIn;
 using Dialog = Android.App.Dialog;
+
+namespace AndroidX.Lifecycle
+{
+    public partial interface ILifecycleOwner { Lifecycle Lifecycle { get; } }
+
+    /// A fragment view's lifecycle: its state, numbered as the fragment's, and a change event for its observers.
+    public partial class Lifecycle : Java.Lang.Object
+    {
+        internal int Current;
+        internal event Action Changed;
+        internal bool Destroyed => Current < AndroidX.Fragment.App.Fragment.ViewCreated;
+        internal void Move(int state) { Current = state; Changed?.Invoke(); }
+
+        public sealed partial class State : Java.Lang.Object
+        {
+            internal readonly int Value;
+            State(int value) { Value = value; }
+            public static State Resumed { get; } = new(AndroidX.Fragment.App.Fragment.Resumed);
+        }
+    }
+
+    /// One per view: made at least created, since the view exists.
+    sealed class ViewLifecycleOwner(int state) : Java.Lang.Object, ILifecycleOwner
+    {
+        public Lifecycle Lifecycle { get; } = new() { Current = Math.Max(state, AndroidX.Fragment.App.Fragment.ViewCreated) };
+    }
+}
 
 namespace AndroidX.Fragment.App
 {
@@ -25,6 +53,10 @@ namespace AndroidX.Fragment.App
         public View View { get; internal set; }
         public string Tag { get; internal set; }
         public bool HasOptionsMenu { get; set; }
+        internal Lifecycle.ViewLifecycleOwner ViewLifecycle;
+        /// Follows this fragment's state while its view exists (as AndroidX, it is an error to ask for it without a view).
+        public Lifecycle.ILifecycleOwner ViewLifecycleOwner => View != null ? ViewLifecycle ??= new(State)
+            : throw new Java.Lang.IllegalStateException("Can't access the Fragment View's LifecycleOwner when getView() is null");
 
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to an activity.");
         public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException($"Fragment {this} not attached to a context.");
@@ -197,10 +229,12 @@ namespace AndroidX.Fragment.App
                     case Fragment.Started: Call(f.OnResume); break;
                 }
                 f.State++;
+                f.ViewLifecycle?.Lifecycle.Move(f.State);
             }
             while (f.State > target)
             {
                 f.State--;
+                f.ViewLifecycle?.Lifecycle.Move(f.State);
                 switch (f.State)
                 {
                     case Fragment.Started: Call(f.OnPause); break;
@@ -208,6 +242,7 @@ namespace AndroidX.Fragment.App
                         Call(f.ViewDestroyed);
                         if (f.View?.Parent is ViewGroup p) p.RemoveView(f.View);
                         f.View = null;
+                        f.ViewLifecycle = null;
                         break;
                     case Fragment.None: Call(f.OnDestroy); Call(f.OnDetach); f.Activity = null; break;
                 }
