@@ -49,8 +49,8 @@ public class Database
     {
         await CreateTableIfNotExistsAsync<Favorites>().ConfigureAwait(false);
         // Matches the title exactly and returns the first match only, so duplicate titles resolve
-        // to one arbitrary row.
-        return (await (_database?.Table<Favorites>().Where(d => d.Title == title).FirstOrDefaultAsync()).ConfigureAwait(false)).Id;
+        // to one arbitrary row. No match gives 0, a key no row has.
+        return (await (_database?.Table<Favorites>().Where(d => d.Title == title).FirstOrDefaultAsync()).ConfigureAwait(false))?.Id ?? 0;
     }
 
     public static async Task<int> CheckExistAsync(string postId)

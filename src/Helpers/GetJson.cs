@@ -64,7 +64,11 @@ public static class GetJson
                 .Or<WebException>()
                 .WaitAndRetryAsync(5, retryAttempt =>
                     TimeSpan.FromSeconds(Math.Pow(2, retryAttempt))) //exponential wait between retries
-                .ExecuteAsync(action);
+                .ExecuteAsync(action)
+                // Once every retry failed, or the action threw what the policy does not retry, the
+                // error panel takes the shimmer's place.
+                .ContinueWith(_ => UIupdater(shimmerFrameLayout, ViewStates.Gone, recycleview, ViewStates.Gone,
+                    errorMessage, ViewStates.Visible), TaskContinuationOptions.OnlyOnFaulted);
             if (cancelManager.Token.IsCancellationRequested) cancelManager.Cancel();
         }, cancelManager.Token).ConfigureAwait(false);
     }
@@ -262,12 +266,12 @@ public static class GetJson
                                     .ConfigureAwait(false);
 
                             // A page shorter than PostLimits is taken as the last page, and the
-                            // footer stops offering more. For example, 7 posts with a limit of 10
+                            // list's footer ends its loader. For example, 7 posts with a limit of 10
                             // ends loading.
                             if (postList.Count < Function.Pref.GetInt("PostLimits", 10))
                                 MainThread.BeginInvokeOnMainThread(() =>
                                 {
-                                    new CardFeed().LoadMore?.EndLoad();
+                                    (recycleview?.GetAdapter() as ListViewAdapter)?.NotifyLoadingFinished();
                                 });
                         }
                         catch (System.Exception)
@@ -291,7 +295,7 @@ public static class GetJson
                         // returns null for a non-JSON body.
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
-                            new CardFeed().LoadMore?.EndLoad();
+                            (recycleview?.GetAdapter() as ListViewAdapter)?.NotifyLoadingFinished();
                         });
                     }
                 }
@@ -327,7 +331,7 @@ public static class GetJson
                     {
                         if (postList != null && postList.Count < Function.Pref.GetInt("PostLimits", 10))
                             //On New Download the Progressbar in the Footer changes to  "Tap To Load More"
-                            new CardFeed().LoadMore?.EndLoad();
+                            (recycleview?.GetAdapter() as ListViewAdapter)?.NotifyLoadingFinished();
                     });
                 }
                 catch (System.Exception)
@@ -512,7 +516,7 @@ public static class GetJson
         var AppUrlx = (Function.Pref?.GetString("UrlType", "W") == "W"
             ? context?.GetString(Resource.String.WordpressSiteUrl)
             : context?.GetString(Resource.String.BlogspotSiteUrl)).AsMemory();
-        // On a failed fetch an empty list is still written to the cache under the site URL.
+        // Only a fetched, non-empty list replaces the posts cached under the site URL.
         var postList = new List<RootObject>();
         try
         {
@@ -532,7 +536,8 @@ public static class GetJson
 
         try
         {
-            await Function.AddToCacheAsync($"{AppUrlx}", postList, 2).ConfigureAwait(false);
+            if (postList is { Count: > 0 })
+                await Function.AddToCacheAsync($"{AppUrlx}", postList, 2).ConfigureAwait(false);
         }
         catch (System.Exception)
         {

@@ -59,7 +59,7 @@ public static class Parser
         TimeSpan.FromMilliseconds(30));
 
     private static readonly Regex ScriptRegex = new("(?:<script(.*?)>)(?:.*?<\\/script>)",
-        RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture |
+        RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Singleline |
         RegexOptions.Compiled | RegexOptions.NonBacktracking,
         TimeSpan.FromMilliseconds(30));
 
@@ -93,7 +93,7 @@ public static class Parser
                     return str;
                 // Strip out Javascript
                 if (Regex.IsMatch(str.ToString(), "(?:<script(.*?)>)(?:.*?<\\/script>)",
-                        RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture |
+                        RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Singleline |
                         RegexOptions.Compiled | RegexOptions.NonBacktracking,
                         TimeSpan.FromMilliseconds(20)))
                     foreach (Match scriptMatch in ScriptRegex.Matches(str.ToString()).Cast<Match>())

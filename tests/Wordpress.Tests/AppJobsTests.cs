@@ -346,21 +346,23 @@ public class AppJobsTests(DeviceFixture fixture)
     [Fact]
     public void BackgroundWorkKeepsPostsForAnOfflineStart()
     {
-        // The phone in the host's own process, launched twice on one data folder: a first launch ever keeps nothing.
+        // The phone in the host's own process, launched three times on one data folder: a first launch ever keeps nothing.
         var data = Path.Combine(Path.GetTempPath(), "wp-tests-" + Guid.NewGuid().ToString("N"));
-        string Launch()
+        string Launch(string work = "work\noffline")
         {
             using var host = Process.Start(new ProcessStartInfo("dotnet", [typeof(Host.Shell).Assembly.Location, "--data", data])
                 { RedirectStandardInput = true, RedirectStandardOutput = true });
-            host.StandardInput.Write("work\noffline\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
+            host.StandardInput.Write(work + "\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
             host.StandardInput.Close();
             var output = host.StandardOutput.ReadToEnd();
             host.WaitForExit();
             return output[output.LastIndexOf("> screen", StringComparison.Ordinal)..];
         }
-        // Each time the work runs, then the phone goes off line and opens the news screen anew. The news screen's first
+        // The first two times the work runs, then the phone goes off line and opens the news screen anew. The news screen's first
         // load keeps a page of 10 posts; on the second launch the work keeps its own page of 5 in its place.
         Assert.Equal(10, Regex.Matches(Launch(), "#itemTitle").Count);
         Assert.Equal(5, Regex.Matches(Launch(), "#itemTitle").Count);
+        // Work that runs off line fetches nothing and keeps the page it kept before.
+        Assert.Equal(5, Regex.Matches(Launch("offline\nwork"), "#itemTitle").Count);
     }
 }

@@ -209,6 +209,7 @@ public class FeedJobsTests(DeviceFixture fixture)
     [Fact]
     public async Task BookmarksListOpenDeleteAndRefresh()
     {
+        const string Rendered = "الذهب &#8211; الفضة";
         try
         {
             foreach (var t in new[] { Team, Gold, Book })
@@ -237,6 +238,12 @@ public class FeedJobsTests(DeviceFixture fixture)
             Assert.Empty(await Saved(Gold));
             Assert.Single(await Saved(Book));
 
+            // A title kept as WordPress renders it shows decoded; swiping it away leaves the other bookmarks.
+            await Database.AddFavoriteAsync(new Database.Favorites { Title = Rendered, PostId = "-1", Published = DateTime.Now });
+            Run("pull recyclerView");
+            Run($"swipe recyclerView {Array.IndexOf(Rows(), WebUtility.HtmlDecode(Rendered)) + 1}");
+            Assert.Single(await Saved(Book));
+
             // A bookmark saved elsewhere shows after a pull.
             await Database.AddFavoriteAsync(new Database.Favorites { Title = Heart, PostId = "-1", Published = DateTime.Now });
             Run("pull recyclerView");
@@ -244,7 +251,7 @@ public class FeedJobsTests(DeviceFixture fixture)
         }
         finally
         {
-            await Unsave(Team, Gold, Book, Heart);
+            await Unsave(Team, Gold, Book, Heart, Rendered);
         }
     }
 

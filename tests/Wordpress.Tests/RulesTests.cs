@@ -27,8 +27,8 @@ public class RulesTests(DeviceFixture fixture)
     [InlineData("النادي يعلن التعاقد مع مدرب جديد", "post-6.jpg\" /></center><br>", "width=\"1200\"")]
     [InlineData("مهرجان المسرح يكرم رواد الفن", "<a target='_blank' href='https://news.example/?p=9'>الموقع</a>", "<a href=")]
     [InlineData("هاتف ذكي جديد ببطارية تدوم يومين", "<iframe src=\" https://www.instagram.com/p/StandIn10/embed\"", "<blockquote")]
-    // Bodies of other sites: a script, a bare address in the text, a lazy-loaded image.
-    [InlineData("<p>نص</p><script>alert(1)</script>", "<p>نص</p>", "script")]
+    // Bodies of other sites: a script over several lines, a bare address in the text, a lazy-loaded image.
+    [InlineData("<p>نص</p><script>\nalert(1);\n</script>", "<p>نص</p>", "script")]
     [InlineData("<p>راجع https://news.example/a</p>", "<p>راجع <a target='_blank' href='https://news.example/a'>https://news.example/a</a></p>", "a</p'")]
     [InlineData("<img src=\"https://x.example/blank.gif\" data-src=\"https://x.example/real.jpg\" alt=\"\">", "src=\"https://x.example/real.jpg\" /></center>", "blank.gif")]
     public async Task ParseLinksRewritesArticleBodies(string titleOrBody, string shown, string gone)
