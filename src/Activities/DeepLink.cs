@@ -60,8 +60,10 @@ namespace Wordpress.Activities
                     var intent = new Intent(this, typeof(MainActivity));
                     intent.AddFlags(ActivityFlags.ClearTop);
                     StartActivity(intent);
-                    // Returning skips the WebView load; if starting the main screen throws, the
-                    // next check still runs.
+                    // This blank page finishes, so it is not left under the main screen. Returning
+                    // skips the WebView load; if starting the main screen throws, the next check
+                    // still runs.
+                    Finish();
                     return;
                 }
                 catch (Exception)
@@ -79,12 +81,15 @@ namespace Wordpress.Activities
                     webViewSettings.JavaScriptEnabled = true;
 
                 webView?.SetWebViewClient(new DeepLinkClient());
-                // Joins the configured site URL with the link path, which begins with "/".
-                webView?.LoadUrl(GetString(Resource.String.website_url) + path);
+                // Joins the configured site URL with the link path, which begins with "/", and the
+                // link's query and fragment (a post-id link "/?p=12" keeps its "?p=12").
+                var link = new Uri($"{Intent.Data}");
+                webView?.LoadUrl(GetString(Resource.String.website_url) + path + link.Query + link.Fragment);
             }
         }
 
-        // Back always goes to the main screen rather than through the WebView's history.
+        // Back always goes to the main screen rather than through the WebView's history, and this
+        // page finishes, so it is not left under the main screen.
         public override void OnBackPressed()
         {
             try
@@ -92,6 +97,7 @@ namespace Wordpress.Activities
                 var intent = new Intent(this, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.ClearTop);
                 StartActivity(intent);
+                Finish();
             }
             catch (Exception)
             {

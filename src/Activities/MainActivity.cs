@@ -214,6 +214,9 @@ namespace Wordpress.Activities
                 }
                 else
                 {
+                    // The screen back returns to is not the one last chosen, so its drawer item
+                    // opens a screen again.
+                    _oldPosition = -1;
                     base.OnBackPressedDispatcher.OnBackPressed();
                 }
             }
@@ -374,13 +377,15 @@ namespace Wordpress.Activities
             try
             {
                 // The transaction is posted to the main thread; the replaced screen is named by
-                // its class on the back stack.
+                // its class on the back stack. The first screen has none to return to, so back
+                // from it leaves the app.
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    SupportFragmentManager.BeginTransaction().SetCustomAnimations(Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom)
-                        .Replace(Resource.Id.home_frame, fragment)
-                        .AddToBackStack(fragment?.Class.Name)
-                        .Commit();
+                    var transaction = SupportFragmentManager.BeginTransaction().SetCustomAnimations(Resource.Animation.abc_slide_in_bottom, Resource.Animation.abc_slide_out_bottom)
+                        .Replace(Resource.Id.home_frame, fragment);
+                    if (SupportFragmentManager.FindFragmentById(Resource.Id.home_frame) != null)
+                        transaction.AddToBackStack(fragment?.Class.Name);
+                    transaction.Commit();
                 });
             }
             catch (Exception)
@@ -407,8 +412,9 @@ namespace Wordpress.Activities
             try
             {
                 // Notification permission exists only from API 33 (Android 13); earlier versions
-                // grant notifications without asking.
-                if ((int)Build.VERSION.SdkInt >= 33)
+                // grant notifications without asking. Its own result (1002) does not ask again, so
+                // a denial is not asked over and over.
+                if ((int)Build.VERSION.SdkInt >= 33 && requestCode != 1002)
                     if (ContextCompat.CheckSelfPermission(_activity,
                             Manifest.Permission.PostNotifications) != Permission.Granted)
                         ActivityCompat.RequestPermissions(this, new[]

@@ -92,6 +92,7 @@ public class NewsSliderAdapter : ListViewAdapter
         public readonly MaterialCardView AdsCardView;
         public readonly MaterialToolbar MToolbar;
         public readonly FloatingActionButton MAddFavorite;
+        public EventHandler FavoriteClick;
     }
 
     #endregion
@@ -174,9 +175,11 @@ public class NewsSliderAdapter : ListViewAdapter
 
                 try
                 {
-                    // A new handler is added on every bind, so a reused holder runs AddFavorite
-                    // once per earlier bind as well.
-                    holder.MAddFavorite.Click += (c, e) => { AddFavorite(holder, p); };
+                    // A reused holder drops the handler of its earlier bind, so a tap runs
+                    // AddFavorite once, for this bind's article.
+                    holder.MAddFavorite.Click -= holder.FavoriteClick;
+                    holder.FavoriteClick = (c, e) => { AddFavorite(holder, p); };
+                    holder.MAddFavorite.Click += holder.FavoriteClick;
                 }
                 catch (Exception ex)
                 {
@@ -252,12 +255,15 @@ public class NewsSliderAdapter : ListViewAdapter
                 _mDescription = _context?.GetString(Resource.String.noContent).AsMemory();
             }
 
+            // _mDescription is shared by every page, so this page's text is taken before the
+            // queued action runs.
+            var description = _mDescription;
             MainThread.BeginInvokeOnMainThread(() =>
             { 
                 // this setting should be called before any element access
                 WvSettings(holder.MWebview);
                 holder.MWebview?.LoadDataWithBaseURL("file:///android_res",
-                    $"{header}{_mDescription}{Footer}",
+                    $"{header}{description}{Footer}",
                     "text/html", "utf-8", null);
             });
 

@@ -236,7 +236,7 @@ public class RssDetails : AppCompatActivity, RssDetails.IDialogDismiss, IOnIniti
                 : Intent.GetStringExtra("ImageFeed").AsMemory();
 
             var options = new RequestOptions().CenterCrop().Placeholder(Resource.Drawable.loading_animation)
-                .Error(Resource.String.DefaultImage);
+                .Error(Resource.Mipmap.error);
             var smallPic = new RequestOptions().CenterCrop().Placeholder(Resource.Drawable.loading_animation)
                 .Error(Resource.Drawable.ic_profile);
             MainThread.BeginInvokeOnMainThread(() =>
@@ -502,6 +502,8 @@ public class RssDetails : AppCompatActivity, RssDetails.IDialogDismiss, IOnIniti
                 {
                     Task.Run(() =>
                         Function.SendEmail(this, "Newsreader + App Error", ex.StackTrace));
+                    // The record is still saved, so neither success nor the unsaved look is shown.
+                    return;
                 }
 
                 MainThread.BeginInvokeOnMainThread(() =>

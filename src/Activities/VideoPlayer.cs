@@ -52,6 +52,7 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
     private WebView _myWebView;
     private TextView _txtMessage;
     private TextView _txtButton;
+    private EventHandler _retry;
     private ReadOnlyMemory<char>? _id;
     private static VideoPlayer _instance;
     private AdView _mAdView;
@@ -434,12 +435,14 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
                 }
                 catch (Exception) { }
                 _txtButton.Visibility = ViewStates.Visible;
-                // Every offline failure adds another handler, so a later tap can start several
-                // reloads at once.
-                _txtButton.Click += (_, _) =>
+                // The handler of an earlier offline failure is dropped first, so a later tap starts
+                // one reload.
+                _txtButton.Click -= _retry;
+                _retry = (_, _) =>
                 {
                     GetJson.RunTask(() => GetCommentsAsync(0), _mShimmerText, _mRecyclerView, _errorMessage);
                 };
+                _txtButton.Click += _retry;
             });
         }
         else
@@ -495,12 +498,25 @@ public class VideoPlayer : AppCompatActivity, LoadOnDemandBehavior.ILoadOnDemand
         }
     }
 
+    protected override void OnRestart()
+    {
+        base.OnRestart();
+
+        try
+        {
+            // Back from the background the handlers OnStop removed are added again.
+            FindViewById<TextView>(Resource.Id.myTxt2Share).Click += OnClick;
+            FindViewById<TextView>(Resource.Id.myTxt2Info).Click += OnClick;
+        }
+        catch (Exception) { }
+    }
+
     protected override void OnStop()
     {
         try
         {
-            // Handlers are removed on stop but only added in OnCreate, so after a restart from the
-            // background the share and info buttons no longer respond.
+            // Handlers are removed on stop; OnRestart adds them again when the activity comes
+            // back from the background.
             FindViewById<TextView>(Resource.Id.myTxt2Share).Click -= OnClick;
             FindViewById<TextView>(Resource.Id.myTxt2Info).Click -= OnClick;
         }

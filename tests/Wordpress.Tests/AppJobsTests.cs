@@ -28,6 +28,18 @@ public class AppJobsTests(DeviceFixture fixture)
 
     static int Checks(string menu) => Regex.Matches(menu, @"\[x\]").Count;
 
+    /// The phone in the host's own process, launched on the data folder, given the commands; its output.
+    static string Launch(string data, string commands)
+    {
+        using var host = Process.Start(new ProcessStartInfo("dotnet", [typeof(Host.Shell).Assembly.Location, "--data", data])
+            { RedirectStandardInput = true, RedirectStandardOutput = true });
+        host.StandardInput.Write(commands);
+        host.StandardInput.Close();
+        var output = host.StandardOutput.ReadToEnd();
+        host.WaitForExit();
+        return output;
+    }
+
     [Fact]
     public void LiveScoresForEachDay()
     {
@@ -311,6 +323,17 @@ public class AppJobsTests(DeviceFixture fixture)
         // A link to the site itself, without a path, opens the news screen.
         Run("open https://news.example");
         Assert.StartsWith("[MainActivity]", Run("screen"));
+
+        // A post-id link keeps its query.
+        Run("open https://news.example/?p=9");
+        Assert.Contains("WebView #webView [https://news.example/?p=9]", Run("screen"));
+        Run("back");
+
+        // On a fresh phone back leaves the first news screen; then a link, and a link to the site itself, open over
+        // no other screen of the app, and back from the news screen they lead to leaves the app.
+        var output = Launch(Path.Combine(Path.GetTempPath(), "wp-tests-" + Guid.NewGuid().ToString("N")),
+            "back\nscreen\nopen https://news.example/sport/match-report/\nback\nback\nscreen\nopen https://news.example\nback\nscreen\nquit\n");
+        Assert.Equal(3, Regex.Matches(output, @"> screen\r?\n\(nothing on screen\)").Count);
     }
 
     [Fact]
@@ -350,12 +373,7 @@ public class AppJobsTests(DeviceFixture fixture)
         var data = Path.Combine(Path.GetTempPath(), "wp-tests-" + Guid.NewGuid().ToString("N"));
         string Launch()
         {
-            using var host = Process.Start(new ProcessStartInfo("dotnet", [typeof(Host.Shell).Assembly.Location, "--data", data])
-                { RedirectStandardInput = true, RedirectStandardOutput = true });
-            host.StandardInput.Write("work\noffline\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
-            host.StandardInput.Close();
-            var output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
+            var output = AppJobsTests.Launch(data, "work\noffline\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
             return output[output.LastIndexOf("> screen", StringComparison.Ordinal)..];
         }
         // Each time the work runs, then the phone goes off line and opens the news screen anew. The news screen's first

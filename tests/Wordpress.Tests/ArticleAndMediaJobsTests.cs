@@ -207,6 +207,10 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Assert.All(cats, c => Assert.Contains("رياضة", c.Split('-')));
         Run("back");
         Assert.DoesNotContain("#detailRecyle", Run("screen"));
+        // Back on the news screen, the drawer's item opens the categories again.
+        Run("back");
+        Run("nav nav_category");
+        Assert.Contains("#mainRecyclerView (3 columns)", Run("screen"));
     }
 
     /// Leaving the screen by back cancels its downloads; a later visit still loads and refreshes.

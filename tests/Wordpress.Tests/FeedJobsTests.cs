@@ -150,8 +150,12 @@ public class FeedJobsTests(DeviceFixture fixture)
             Assert.StartsWith("[NewsSlider]", s);
             Assert.Equal(Book, Texts(s, "title").Single());
             Assert.Equal("4", Texts(s, "nbComments").Single());
+            Assert.Contains("دعا عدد من المختصين", Texts(s, "webView").Single());
             Run("page res 5");
-            Assert.Equal(feed[5], Texts(Run("screen"), "title").Single());
+            s = Run("screen");
+            Assert.Equal(feed[5], Texts(s, "title").Single());
+            // Each page shows its own article, not the last one bound.
+            Assert.Contains("وأكد المشاركون", Texts(s, "webView").Single());
         }
         finally
         {

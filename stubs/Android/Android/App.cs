@@ -41,6 +41,7 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
         protected virtual void OnPostResume() { }
@@ -56,7 +57,7 @@ namespace Android.App
             switch (to)
             {
                 case Life.Created: OnCreate(saved); break;
-                case Life.Started: OnStart(); if (State == Life.Created) OnPostCreate(saved); break;
+                case Life.Started: if (State == Life.Stopped) OnRestart(); OnStart(); if (State == Life.Created) OnPostCreate(saved); break;
                 case Life.Resumed: OnResume(); OnPostResume(); break;
                 case Life.Paused: OnPause(); break;
                 case Life.Stopped: OnStop(); break;

@@ -146,6 +146,8 @@ namespace AndroidX.Fragment.App
         public void PopBackStack() => Device.Post(() => PopNow());
         public Fragment FindFragmentByTag(string tag) =>
             _added.LastOrDefault(f => f.Tag == tag) ?? _active.LastOrDefault(f => f.Tag == tag);
+        /// The fragment shown in the container id (the last added there), or null.
+        public Fragment FindFragmentById(int id) => _added.LastOrDefault(f => f.ContainerId == id);
 
         internal bool PopNow()
         {
