@@ -57,15 +57,13 @@ public class CategoryAdapter : ListViewAdapter
 
     public Task AddItems(List<EmbeddedWpTerm> list)
     {
-        // Items is changed on a worker thread and no change notification is raised here; the
-        // caller's NotifyLoadingFinished runs without waiting for this task.
-        return Task.Run(() =>
-        {
-            // Items already in the list are skipped, so a page loaded twice adds no duplicates;
-            // Contains uses EmbeddedWpTerm's equality.
-            foreach (var t in list.Where(t => !Items.Contains(t)))
-                Items.Add(t);
-        });
+        // Items is changed on the caller's (main) thread, so the caller's NotifyLoadingFinished
+        // that follows shows the new rows.
+        // Items already in the list are skipped, so a page loaded twice adds no duplicates;
+        // Contains uses EmbeddedWpTerm's equality.
+        foreach (var t in list.Where(t => !Items.Contains(t)))
+            Items.Add(t);
+        return Task.CompletedTask;
     }
 
     private void ShowCategory(int position)

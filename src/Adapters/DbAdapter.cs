@@ -40,7 +40,30 @@ public class DbAdapter : ListViewAdapter
         // The "IBigCards" preference picks the card layout; it is read when a holder is created,
         // so existing rows keep their layout until they are recreated.
         var id = Function.Pref.GetBoolean("IBigCards", false) ? Resource.Layout.FavoriteCard : Resource.Layout.FavoriteCard2;
-        return new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(id, parent, false));
+        var vh = new FavoritePost(LayoutInflater.From(parent?.Context)?.Inflate(id, parent, false));
+        // Handlers are added once per holder and read its position at tap time, so a holder bound
+        // again opens or deletes the favourite it shows now.
+        vh.MOptions.Click += (_, _) =>
+        {
+            try
+            {
+                var p = Items[vh.AbsoluteAdapterPosition] as Database.Favorites;
+                Context ctx = new ContextThemeWrapper(_activity, Resource.Style.MyAlertDialogTheme);
+                // The constructor never returns null, so this fallback is never used.
+                ctx ??= _activity;
+                Function.ShowDialog(ctx, _activity?.GetString(Resource.String.warning).AsMemory(), _activity?.GetString(Resource.String.yes_ques).AsMemory(), new DialogListener(_f, _activity, p.Id));
+            }
+            catch (Exception)
+            {
+                //ignore
+            }
+        };
+
+        vh.MCard.Click += (_, _) =>
+        {
+            ShowDetails(vh.AbsoluteAdapterPosition, vh.MThumbnail);
+        };
+        return vh;
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -74,30 +97,6 @@ public class DbAdapter : ListViewAdapter
         myHolder.MOptions.SetImageResource(Resource.Drawable.ic_action_dismiss);
         try
         {
-            // Handlers are added again on every bind; a recycled holder keeps its older handlers
-            // too, so one tap can fire more than once.
-            myHolder.MOptions.Click += (_, _) =>
-            {
-                try
-                {
-                    Context ctx = new ContextThemeWrapper(_activity, Resource.Style.MyAlertDialogTheme);
-                    // The constructor never returns null, so this fallback is never used.
-                    ctx ??= _activity;
-                    Function.ShowDialog(ctx, _activity?.GetString(Resource.String.warning).AsMemory(), _activity?.GetString(Resource.String.yes_ques).AsMemory(), new DialogListener(_f, _activity, p.Id));
-                }
-                catch (Exception)
-                {
-                    //ignore
-                }
-            };
-
-            myHolder.MCard.Click += (_, _) =>
-            {
-                // Uses the position captured at bind time; after items are removed it can point at
-                // a different row.
-                ShowDetails(position, myHolder.MThumbnail);
-            };
-
             myHolder.MTitle.Text = WebUtility.HtmlDecode(p?.Title);
             myHolder.MAuthor.Text = WebUtility.HtmlDecode(p?.Author);
             myHolder.MCategory.Text = WebUtility.HtmlDecode(p?.Category);

@@ -18,7 +18,7 @@ namespace Wordpress.Adapters
 {
     /// <summary>
     /// Swipe-and-drag callback for the favourites list: swiping a favourite deletes it from the
-    /// local store by its title, and any failure there clears every favourite.
+    /// local store by its title; a failure there leaves the favourites as they are.
     /// </summary>
     public class MyItemTouchHelper : Callback
     {
@@ -63,16 +63,7 @@ namespace Wordpress.Adapters
                 }
                 catch (Exception)
                 {
-                    // A failed single delete falls back to wiping all favourites; errors from that
-                    // wipe are swallowed.
-                    try
-                    {
-                        await DeleteAllAsync().ConfigureAwait(false);
-                    }
-                    catch (Exception)
-                    {
-                        // ignore
-                    }
+                    // ignore: the refresh below shows the row again
                 }
 
             // Runs whether or not deletion succeeded, because after ConfigureAwait(false) the code

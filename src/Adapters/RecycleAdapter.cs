@@ -99,6 +99,9 @@ public class RecycleAdapter : ListViewAdapter
 				break;
 		}
 
+		// The options button reads the holder's position at tap time, as the card clicks do.
+		var o = ((MyPost)vh).MOptions;
+		if (o != null) o.Click += (_, _) => { ShowOptions(o, Items[vh.AbsoluteAdapterPosition] as RootObject); };
 		return vh;
 	}
 
@@ -304,10 +307,6 @@ public class RecycleAdapter : ListViewAdapter
 				finally
 				{
 					((TextView)holder.MCategory).Text = _category.ToString();
-					((View)holder.MOptions).Click += (_, _) =>
-					{
-						ShowOptions(holder.MOptions, p);
-					};
 				}
 			}
 
@@ -979,13 +978,18 @@ public class RecycleAdapter : ListViewAdapter
 
 	private class InterceptTouch : Object, RecyclerView.IOnItemTouchListener
 	{
+		private float _downX, _downY;
+
 		public bool OnInterceptTouchEvent(RecyclerView? rv, MotionEvent e)
 		{
 			try
 			{
-				// A horizontal drag asks the parent not to intercept, so the outer list does not
-				// scroll while the carousel is swiped. The event itself is never consumed.
-				if (e.Action == MotionEventActions.Move) rv?.Parent?.RequestDisallowInterceptTouchEvent(true);
+				// A horizontal drag (farther across than down from where it began) asks the parent
+				// not to intercept, so the outer list does not scroll while the carousel is swiped;
+				// a vertical drag is left to the outer list. The event itself is never consumed.
+				if (e.Action == MotionEventActions.Down) (_downX, _downY) = (e.GetX(), e.GetY());
+				else if (e.Action == MotionEventActions.Move && System.Math.Abs(e.GetX() - _downX) > System.Math.Abs(e.GetY() - _downY))
+					rv?.Parent?.RequestDisallowInterceptTouchEvent(true);
 				else return false;
 			}
 			catch (Exception)
@@ -1219,13 +1223,11 @@ public class RecycleAdapter : ListViewAdapter
 
 	public Task AddItemsAsync(List<RootObject> list)
 	{
-		return Task.Run(() =>
-		{
-			// Contains uses the list's equality for RootObject, and items are added on a pool
-			// thread without notifying the adapter.
-			foreach (RootObject t in list.Where(t => !Items.Contains(t)))
-				Items.Add(t);
-		});
+		// Contains uses the list's equality for RootObject, and items are added on the caller's
+		// (main) thread, before its NotifyLoadingFinished shows them.
+		foreach (RootObject t in list.Where(t => !Items.Contains(t)))
+			Items.Add(t);
+		return Task.CompletedTask;
 	}
 
 

@@ -37,7 +37,23 @@ public class VidCommentsAdapter : ListViewAdapter
     public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
     {
         var itemView = LayoutInflater.From(parent?.Context)?.Inflate(Resource.Layout.VidCommentCardview, parent, false);
-        return new CView(itemView);
+        var vh = new CView(itemView);
+        // One handler per row, reading the row's position at tap time, so a recycled row opens the
+        // replies of the comment it shows now.
+        vh.MCommentCount.Click += delegate
+        {
+            var comment = Items[vh.AbsoluteAdapterPosition] as CommentItem;
+            var arguments = new Bundle();
+            // The replies sheet reads the parent comment id from the "ParentID" argument.
+            arguments.PutString("ParentID", comment.ParentId);
+
+            var ls = new VidSubComments
+            {
+                Arguments = arguments
+            };
+            ls.Show(_context?.SupportFragmentManager, ls.Tag);
+        };
+        return vh;
     }
 
     public override void OnBindListViewHolder(ListViewHolder holder, int position)
@@ -88,20 +104,6 @@ public class VidCommentsAdapter : ListViewAdapter
         {
             // ignored
         }
-
-        // A handler is added on every bind, so a recycled row collects one handler per bind.
-        vh.MCommentCount.Click += delegate
-        {
-            var arguments = new Bundle();
-            // The replies sheet reads the parent comment id from the "ParentID" argument.
-            arguments.PutString("ParentID", comment.ParentId);
-
-            var ls = new VidSubComments
-            {
-                Arguments = arguments
-            };
-            ls.Show(_context?.SupportFragmentManager, ls.Tag);
-        };
     }
 
     /// <summary>

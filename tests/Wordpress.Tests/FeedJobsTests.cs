@@ -14,7 +14,8 @@ public class FeedJobsTests(DeviceFixture fixture)
 {
     // The site's five newest posts; Book has 4 comments and is the only culture post of them.
     const string Newest = "إطلاق تطبيق جديد لتعلم البرمجة باللغة العربية", Team = "المنتخب يستعد لمباراة ودية الأسبوع المقبل",
-        Gold = "ارتفاع أسعار الذهب في الأسواق المحلية", Book = "معرض الكتاب يفتح أبوابه للزوار", Heart = "نصائح للحفاظ على صحة القلب في الشتاء";
+        Gold = "ارتفاع أسعار الذهب في الأسواق المحلية", Book = "معرض الكتاب يفتح أبوابه للزوار", Heart = "نصائح للحفاظ على صحة القلب في الشتاء",
+        Amp = "أسئلة &#038; أجوبة";
 
     static FragmentActivity Act => (FragmentActivity)Device.TopActivity;
 
@@ -237,6 +238,12 @@ public class FeedJobsTests(DeviceFixture fixture)
             Assert.Empty(await Saved(Gold));
             Assert.Single(await Saved(Book));
 
+            // A title kept as WordPress renders "&" is not found by the text shown: the swipe leaves the others.
+            await Database.AddFavoriteAsync(new Database.Favorites { Title = Amp, PostId = "-2", Published = DateTime.Now });
+            Run("pull recyclerView");
+            Assert.Equal("ok", Run($"swipe recyclerView {Array.IndexOf(Rows(), WebUtility.HtmlDecode(Amp)) + 1}"));
+            Assert.Single(await Saved(Book));
+
             // A bookmark saved elsewhere shows after a pull.
             await Database.AddFavoriteAsync(new Database.Favorites { Title = Heart, PostId = "-1", Published = DateTime.Now });
             Run("pull recyclerView");
@@ -244,7 +251,7 @@ public class FeedJobsTests(DeviceFixture fixture)
         }
         finally
         {
-            await Unsave(Team, Gold, Book, Heart);
+            await Unsave(Team, Gold, Book, Heart, Amp);
         }
     }
 

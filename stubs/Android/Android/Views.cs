@@ -16,8 +16,11 @@ namespace Android.Views
 
     public partial class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(MotionEventActions action) { Action = action; }
+        readonly float _x, _y;
+        public MotionEvent(MotionEventActions action, float x = 0, float y = 0) { Action = action; _x = x; _y = y; }
         public MotionEventActions Action { get; }
+        public float GetX() => _x;
+        public float GetY() => _y;
     }
 
     public partial interface IViewParent
