@@ -8,6 +8,7 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using Google.Android.Material.Button;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextView;
@@ -133,7 +134,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             {
                 Task.Run(() => GetJson.DownloadFeedAsync(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage,
                         PageIndex, true), _cancelManager.Token)
-                    .ContinueWith(_ => { _mRefresher?.EndRefresh(true); }).ConfigureAwait(false);
+                    .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); })).ConfigureAwait(false);
             });
         }
         catch (Exception e)
@@ -315,10 +316,10 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             // The pull indicator is ended here as well, in case the reload coincides with a
             // pull-to-refresh.
             Task.Run(() => GetJson.DownloadFeedAsync(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage, PageIndex, true),_cancelManager.Token)
-                .ContinueWith(_ =>
+                .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() =>
                 {
                     _mRefresher?.EndRefresh(true);
-                }).ConfigureAwait(false);
+                })).ConfigureAwait(false);
         });
     }
 
@@ -342,8 +343,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             }
         });
             
-        // The current page index is reused, so after scrolling this reloads that page rather than
-        // page 1.
+        // The counter resets before the reload, as for a refresh, so page 1 is loaded again.
+        PageIndex = 1;
         GetJson.RunTask(() => GetJson.DownloadFeedAsync(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage,
             PageIndex, true), _shimmerText, _mRecyclerView, _cardMessage);
     }
@@ -361,8 +362,8 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             _cancelManager?.Cancel();
             _cancelManager?.Dispose();
             
-            // The submit handler is static and attached each time the search item is selected, so
-            // it is removed here with the fragment.
+            // The submit handler is static and attached once to the search view, so it is removed
+            // here with the fragment.
             if (_mSearchView != null)
                 _mSearchView.QueryTextSubmit -= MSearchView_QueryTextSubmit;
 
@@ -396,6 +397,7 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
             return;
         }
 
+        PageIndex = 1;
         GetJson.RunTask(() => GetJson.DownloadFeedAsync(Activity, 0, _shimmerText, _mRecyclerView, _cardMessage,
             PageIndex, true), _shimmerText, _mRecyclerView, _cardMessage);
     }
@@ -408,9 +410,9 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
 
         try
         {
-            // The provider is added to the activity without a lifecycle owner, so it stays after
-            // this fragment is gone.
-            MainThread.BeginInvokeOnMainThread(() => { RequireActivity().AddMenuProvider(new ShowMenu()); });
+            // The provider follows this view's lifecycle, so the feed's search is offered only while
+            // the view is resumed.
+            MainThread.BeginInvokeOnMainThread(() => { RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed); });
         }
         catch (Exception e)
         {
@@ -442,10 +444,13 @@ public class CardFeed : Fragment, LoadOnDemandBehavior.ILoadOnDemandListener, Sw
                     _mSearchView = item.ActionView as SearchView;
 
 
-                    // The submit handler is attached on every selection of the search item, so
-                    // repeated selections can stack it.
+                    // The submit handler is detached before it is attached, so repeated selections
+                    // of the search item keep a single subscription.
                     if (_mSearchView != null)
+                    {
+                        _mSearchView.QueryTextSubmit -= MSearchView_QueryTextSubmit;
                         _mSearchView.QueryTextSubmit += MSearchView_QueryTextSubmit;
+                    }
 
                     item.SetOnActionExpandListener(new SearchViewListener(_activity));
                 }

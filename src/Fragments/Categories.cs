@@ -9,6 +9,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Facebook.Shimmer;
 using Wordpress.Adapters;
@@ -135,7 +136,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                 // The refresher is ended when the download task finishes, whether it succeeded or
                 // failed, unless the token was cancelled first.
                 Task.Run(() => DownloadCategories(0, _shimmerText, _mRecyclerView,_cardMessage,_catIndex), CancelManager.Token)
-                    .ContinueWith(_ => _mRefresher?.EndRefresh(true), CancelManager.Token).ConfigureAwait(false);
+                    .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => _mRefresher?.EndRefresh(true)), CancelManager.Token).ConfigureAwait(false);
             });
         }
         catch (Exception ex)
@@ -237,7 +238,8 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
             _mAdView.Visibility = ViewStates.Visible;
         });
         // Unsubscribed in OnDestroy; without that the static event would keep this fragment alive
-        // and reload after it is gone.
+        // and reload after it is gone. Detached first, so a view made again keeps one subscription.
+        Microsoft.Maui.Networking.Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
         Microsoft.Maui.Networking.Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
         return v;
     }
@@ -292,13 +294,14 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                                 MainThread.BeginInvokeOnMainThread(() => _loadMore?.EndLoad());
                                 return;
                             }
+                            var added = new TaskCompletionSource<Task>();
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
                                 //Run on UI
                                  _cAdapter = recycleview?.GetAdapter() as CategoryAdapter;
                                 // Categories with a count of zero are left out, so only categories
                                 // holding posts reach the grid.
-                                _cAdapter?.AddItems(_categoryList.FindAll(m => m?.Count > 0));
+                                added.SetResult(_cAdapter?.AddItems(_categoryList.FindAll(m => m?.Count > 0)) ?? Task.CompletedTask);
                                 _cAdapter?.NotifyLoadingFinished();
                             });
                             // A page shorter than 10 is treated as the last one and ends
@@ -313,8 +316,9 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
 
                             try
                             {
-                                // Saves all items now in the adapter, so the cache holds every
-                                // page loaded so far rather than only this page.
+                                // Saves all items in the adapter once this page is added, so the
+                                // cache holds every page loaded so far rather than only this page.
+                                await (await added.Task.ConfigureAwait(false)).ConfigureAwait(false);
                                 await Function.AddToCacheAsync($"{catData}", _cAdapter?.Items).ConfigureAwait(false);
                             }
                             catch (Exception)
@@ -502,7 +506,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                RequireActivity().AddMenuProvider(new ShowMenu());
+                RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed);
             });
         }
         catch (Exception)

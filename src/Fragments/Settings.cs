@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using Microsoft.Maui.ApplicationModel;
 using Wordpress.Activities;
 using Wordpress.Helpers;
@@ -255,10 +256,10 @@ public class Settings : Fragment
             _notifSoundBtn!.Checked = Function.Pref!.GetBoolean("INotifSound", true);
             _notifVibrateBtn!.Checked = Function.Pref!.GetBoolean("INotifVibrate", true);
             
-            // When loading, a sub-toggle is enabled only if notifications are on and its own
-            // stored value is true.
-            _notifSoundBtn.Enabled = _notificationsBtn.Checked && Function.Pref!.GetBoolean("INotifSound", true);
-            _notifVibrateBtn.Enabled = _notificationsBtn.Checked && Function.Pref!.GetBoolean("INotifVibrate", true);
+            // When loading, a sub-toggle is enabled only if notifications are on, whatever its own
+            // stored value, so a sound or vibration turned off can be turned back on.
+            _notifSoundBtn.Enabled = _notificationsBtn.Checked;
+            _notifVibrateBtn.Enabled = _notificationsBtn.Checked;
             
             _dayNightBtn!.Checked = Function.Pref!.GetBoolean("NightMode", false);
             _wifiOnly!.Checked = Function.Pref!.GetBoolean("IWifiOnly", false);
@@ -329,10 +330,11 @@ public class Settings : Fragment
         
         try
         {
-            // The provider is added as a posted call on the main thread rather than inline.
+            // The provider is added as a posted call on the main thread rather than inline, and
+            // clears the menu only while this view is resumed.
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                RequireActivity().AddMenuProvider(new ShowMenu());
+                RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed);
             });
         }
         catch (Exception ex)

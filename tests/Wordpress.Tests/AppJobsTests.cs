@@ -180,6 +180,12 @@ public class AppJobsTests(DeviceFixture fixture)
         var before = Run("screen");
         try
         {
+            // Sound turned off stays a choice: back on the screen it can be turned on again.
+            Run("tap toggleButton_enable_notif_sound");
+            Run("nav nav_home");
+            Run("nav nav_setting");
+            Run("tap toggleButton_enable_notif_sound");
+            Assert.Contains("#toggleButton_enable_notif_sound [x]", Run("screen"));
             foreach (var t in toggles) Run("tap " + t);
             Run("tap settings_plusBtn");
             Run("tap settings_plusBtn");

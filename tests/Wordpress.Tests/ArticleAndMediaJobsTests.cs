@@ -223,6 +223,20 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Assert.Equal(5, Texts(s, "txt_cat").Length);
         Assert.DoesNotContain("(refreshing)", s);
         Assert.DoesNotContain("disposed", Run("log"));
+
+        // Back to the grid from another screen, a returning connection reloads it no more often than before.
+        int Restored()
+        {
+            Run("offline");
+            Adapters.CacheAdapter.Empty("https://content-host.example/Categories").Wait();
+            Run("log");
+            Run("online");
+            return Regex.Matches(Run("log"), "snackbar: عاد الاتصال بالإنترنت").Count;
+        }
+        var once = Restored();
+        Run("nav nav_setting");
+        Run("back");
+        Assert.Equal(once, Restored());
     }
 
     [Fact]

@@ -113,7 +113,9 @@ public class FeedJobsTests(DeviceFixture fixture)
         Function.Pref.Edit().PutString("ArticleID", "1").Apply();
         var s = Home();
         Assert.Contains("#reload", s);
+        Run("errors");
         Run("tap reload");
+        Assert.DoesNotContain("original thread", Run("errors"));
         s = Run("screen");
         Assert.DoesNotContain("#reload", s);
         Assert.Equal(Newest, Texts(s, "itemTitle")[0]);
@@ -271,13 +273,14 @@ public class FeedJobsTests(DeviceFixture fixture)
         }
     }
 
-    /// Searches the posts from the feed tab's search item, as a user does, and returns the top results page (the news
-    /// screens made before keep their feed's menu provider, so each of them opens one more page under it).
+    /// Searches the posts from the feed tab's search item, as a user does, and returns the results page: one, however
+    /// many news screens were made before.
     string SearchPosts(string query)
     {
         Home();
         Run("search " + query);
         var s = Run("screen");
+        Assert.Single(Regex.Matches(s, "#txtProfileName"));
         return s[s.LastIndexOf("#txtProfileName", StringComparison.Ordinal)..];
     }
 

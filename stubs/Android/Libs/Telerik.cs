@@ -134,7 +134,8 @@ namespace Com.Telerik.Widget.List
             return true;
         }
 
-        public void EndRefresh(bool animate) => _refreshing = false;
+        // Hides the list's refresh indicator, a view: on the main thread only, as on Android.
+        public void EndRefresh(bool animate) { Owner?.CheckThread(); _refreshing = false; }
 
         public partial interface ISwipeRefreshListener
         {
