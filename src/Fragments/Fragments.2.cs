@@ -11,6 +11,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Core.View;
 using AndroidX.Fragment.App;
+using AndroidX.Lifecycle;
 using AndroidX.ViewPager2.Adapter;
 using AndroidX.ViewPager2.Widget;
 using Google.Android.Material.FloatingActionButton;
@@ -294,9 +295,9 @@ namespace Wordpress.Fragments
 			{
 				MainThread.BeginInvokeOnMainThread(() =>
 				{
-					// Registers a provider that clears the activity menu, so this screen shows no
-					// options items.
-					RequireActivity().AddMenuProvider(new ShowMenu());
+					// Registers a provider that clears the activity menu while this view is
+					// resumed, so this screen shows no options items.
+					RequireActivity().AddMenuProvider(new ShowMenu(), ViewLifecycleOwner, Lifecycle.State.Resumed);
 				});
 			}
 			catch (Exception e)

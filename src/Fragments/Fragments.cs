@@ -174,8 +174,8 @@ public class Comments : BottomSheetDialogFragment, LoadOnDemandBehavior.ILoadOnD
                     // is dropped and the load indicator is left running.
                     if (_mRecyclerView?.GetAdapter() is not PostCommentsAdapter adapter)
                         return;
-                    // AddItems returns a Task that is not awaited, so NotifyLoadingFinished can
-                    // run before the new rows are in the list.
+                    // AddItems puts the new rows in here on the main thread, before
+                    // NotifyLoadingFinished ends the load indicator.
                     adapter.AddItems(_commentsList);
                     adapter.NotifyLoadingFinished();
                 });
@@ -197,6 +197,16 @@ public class Comments : BottomSheetDialogFragment, LoadOnDemandBehavior.ILoadOnD
         }
         catch (Exception exception)
         {
+            // A failed fetch ends the loading: the first page shows the message card, a later page
+            // stops the load indicator and keeps the rows shown.
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                _loadMore?.EndLoad();
+                if (isFirstLoad != 0)
+                    return;
+                GetJson.UIupdater(_shimmerText, ViewStates.Gone, _mRecyclerView, ViewStates.Gone, _cardMessage, ViewStates.Visible);
+                _txtMessage.Text = _context?.GetString(Resource.String.Error_RetryConnection);
+            });
         }
     }
 
@@ -332,14 +342,12 @@ public class PostCommentsAdapter : ListViewAdapter
 
     public Task AddItems(List<Reply> list)
     {
-        return Task.Run(() =>
-        {
-            // Items.Contains uses Reply equality, so a page that overlaps rows already shown adds
-            // only the new ones; an empty page adds nothing. This runs on a pool thread and
-            // mutates the adapter's list directly, with no change notification raised here.
-            foreach (var item in list.Where(item => !Items.Contains(item)))
-                Items.Add(item);
-        });
+        // Items.Contains uses Reply equality, so a page that overlaps rows already shown adds
+        // only the new ones; an empty or missing page adds nothing. Called on the main thread,
+        // each row goes in through Add, which tells the list of it.
+        foreach (var item in (list ?? []).Where(item => !Items.Contains(item)))
+            Add(item);
+        return Task.CompletedTask;
     }
 }
 

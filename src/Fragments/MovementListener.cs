@@ -19,8 +19,8 @@ public class MovementListener : Java.Lang.Object, RecyclerView.IOnItemTouchListe
             if (@event.Action == MotionEventActions.Move)
             {
                 recyclerView.Parent?.RequestDisallowInterceptTouchEvent(true);
-                // Returning true claims the move event for this listener.
-                return true;
+                // Returning false leaves the move event to the list itself, so it scrolls sideways.
+                return false;
             }
         }
 

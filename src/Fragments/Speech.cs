@@ -102,7 +102,8 @@ public class Speech : BottomSheetDialogFragment
     }
 
     /// <summary>
-    /// Speech ends and the engine is released whenever the sheet leaves the foreground.
+    /// Speech ends and the engine is released whenever the sheet leaves the foreground; OnResume
+    /// makes a new one.
     /// </summary>
     public override void OnPause()
     {
@@ -112,12 +113,23 @@ public class Speech : BottomSheetDialogFragment
             {
                 _sp.Stop();
                 _sp.Shutdown();
+                _sp = null;
             }
         }
         catch (Exception ex)
         {
         }
         base.OnPause();
+    }
+
+    public override void OnResume()
+    {
+        base.OnResume();
+        // Back in the foreground, a new engine reads the text again from its start once ready.
+        if (_sp is not null)
+            return;
+        _sp = new TextToSpeech(Activity, new SpeakNow());
+        _sp?.SetOnUtteranceProgressListener(new SpeakCompleted());
     }
     
     public override void OnDestroy()

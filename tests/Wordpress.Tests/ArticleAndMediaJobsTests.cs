@@ -138,6 +138,12 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Run("tap itemOptions 1");
         Run("menu action_speaker");
         Assert.Contains("speak (en): ", Run("log"));
+        // A link opened on top pauses the sheet; back on it, start still reads aloud.
+        Run("open https://news.example/2026/12/some-post/");
+        Run("back");
+        Run("log");
+        Run("tap startBtn");
+        Assert.Contains("speak (en): ", Run("log"));
         Home();
     }
 

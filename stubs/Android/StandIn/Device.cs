@@ -255,7 +255,8 @@ namespace StandIn
 
         // ---- windows on top (dialogs, sheets) and the open popup menu ----
         internal static readonly List<Dialog> Shown = new();
-        public static IReadOnlyList<Dialog> Windows => Shown;
+        /// A dialog lies in its activity's window, so an activity started on top covers it until it is on top again.
+        public static IReadOnlyList<Dialog> Windows => Shown.Where(d => d.Context is not Activity a || a == TopActivity).ToList();
         public static IMenu Popup { get; private set; }
         static Func<IMenuItem, bool> _popupSelect;
         public static void ShowPopup(IMenu menu, Func<IMenuItem, bool> onSelect) { Popup = menu; _popupSelect = onSelect; }
@@ -275,7 +276,7 @@ namespace StandIn
         public static void Back()
         {
             if (Popup != null) { DismissPopup(); return; }
-            if (Shown.Count > 0) { Shown[^1].OnBackPressed(); return; }
+            if (Windows.Count > 0) { Windows[^1].OnBackPressed(); return; }
             TopActivity?.OnBackPressed();
         }
     }
