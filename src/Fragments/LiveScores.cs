@@ -85,8 +85,8 @@ public class LiveScores : Fragment
         // This replaces the slide animator set just above, so the fade animator is the one in use.
         _mRecyclerView?.SetItemAnimator(mFadeItemAnimator);
         if (_mRecyclerView != null) _mRecyclerView.HasFixedSize = true;
-        // Subscribed on each view creation and removed only in OnDestroy, so a view that is
-        // created again without the fragment being destroyed adds a second handler.
+        // Subscribed on each view creation and removed with the view in OnDestroyView, so a
+        // fragment kept without its view (on the back stack) does not reload.
         Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
         //Create the background task
         try
@@ -139,9 +139,9 @@ public class LiveScores : Fragment
         {
             await Task.Run(() =>
             {
-                // The shared static list is emptied before every fetch, so the list returned from
-                // a previous call is cleared in place as well.
-                LiveScoreList?.Clear();
+                // Each fetch fills a list of its own and hands it to the shared static list at the
+                // end, so a list already shown or filled by another fetch is never changed.
+                var liveScoreList = new List<LiveScoreModel>();
 
                 // The stored day is one of "now", "today", "tomorrow", "yesterday" or a
                 // "yyyy-MM-dd" date from the picker, and it becomes the last path segment of the
@@ -156,21 +156,20 @@ public class LiveScores : Fragment
                 // read, and with none the loop body never runs and an empty list is returned.
                 for (var i = 0; i < (jsoupList.Size() > 30 ? 30 : jsoupList.Size()); i++)
                 {
-                    // Each field is picked by index i over the whole page-wide selection, not
-                    // inside match block i, so a match missing one element shifts that field onto
-                    // the next match's values.
-                    var teamOne = jsoupList.Select("td[class=awayTeam]").Eq(i).Text().AsMemory();
-                    var teamTwo = jsoupList.Select("td[class=homeTeam]").Eq(i).Text().AsMemory();
-                    var matchTime = jsoupList.Select("div[class=small_display_box]").Eq(i).Text().AsMemory();
-                    var matchDate = jsoupList.Select("span[class=startDate]").Eq(i).Text().AsMemory();
-                    var matchStadium = jsoupList.Select("span[class=Location]").Eq(i).Text().AsMemory();
-                    var matchOutCome = jsoupList.Select("span[class^=eventStatus match_time]").Eq(i).Text().AsMemory();
-                    var matchLeague = jsoupList.Select("span[class=groupName]").Eq(i).Text().AsMemory();
-                    var matchTeamOneHome = jsoupList.Select("img[class=visible-xs]").Eq(i).First().AbsUrl("src").AsMemory();
-                    var matchTeamTwoHome = jsoupList.Select("td.homeTeam > a > img").Eq(i).First().AbsUrl("src").AsMemory();
-                    // AbsUrl gives an empty string when there is no href; the ?? "" keeps the
-                    // memory built from a non-null string either way.
-                    var matchLink = (jsoupList.Select("td[class=awayTeam] > a").Eq(i).First().AbsUrl("href") ?? "").AsMemory();
+                    // Each field is picked inside match block i, so a match missing one element
+                    // leaves that field empty instead of taking the next match's value.
+                    var teamOne = jsoupList.Eq(i).Select("td[class=awayTeam]").Text().AsMemory();
+                    var teamTwo = jsoupList.Eq(i).Select("td[class=homeTeam]").Text().AsMemory();
+                    var matchTime = jsoupList.Eq(i).Select("div[class=small_display_box]").Text().AsMemory();
+                    var matchDate = jsoupList.Eq(i).Select("span[class=startDate]").Text().AsMemory();
+                    var matchStadium = jsoupList.Eq(i).Select("span[class=Location]").Text().AsMemory();
+                    var matchOutCome = jsoupList.Eq(i).Select("span[class^=eventStatus match_time]").Text().AsMemory();
+                    var matchLeague = jsoupList.Eq(i).Select("span[class=groupName]").Text().AsMemory();
+                    // First() gives null when the match has no such image or link; the ?? "" then
+                    // leaves an empty value, as AbsUrl does for an element without the attribute.
+                    var matchTeamOneHome = (jsoupList.Eq(i).Select("img[class=visible-xs]").First()?.AbsUrl("src") ?? "").AsMemory();
+                    var matchTeamTwoHome = (jsoupList.Eq(i).Select("td.homeTeam > a > img").First()?.AbsUrl("src") ?? "").AsMemory();
+                    var matchLink = (jsoupList.Eq(i).Select("td[class=awayTeam] > a").First()?.AbsUrl("href") ?? "").AsMemory();
 
                     var mScoresResults = new LiveScoreModel
                     {
@@ -187,9 +186,11 @@ public class LiveScores : Fragment
 
                     // Contains uses the model's own equality, so duplicates are dropped only as
                     // far as LiveScoreModel defines equality.
-                    if (!LiveScoreList.Contains(mScoresResults))
-                        LiveScoreList.Add(mScoresResults);
+                    if (!liveScoreList.Contains(mScoresResults))
+                        liveScoreList.Add(mScoresResults);
                 }
+
+                LiveScoreList = liveScoreList;
 
             }).ConfigureAwait(false);
             // Any exception during the fetch or parse lands in the catch below and yields a new
@@ -276,6 +277,13 @@ public class LiveScores : Fragment
         // The reload is started straight away, not after the snackbar is shown, because only the
         // toast work is posted to the main thread.
         GetJson.RunTask(() => LiveScoresData(), _shimmerText, _mRecyclerView, _cardMessage);
+    }
+
+    public override void OnDestroyView()
+    {
+        base.OnDestroyView();
+        //Stop Network Listener
+        Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
     }
 
     public override void OnDestroy()

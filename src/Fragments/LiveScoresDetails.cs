@@ -48,9 +48,9 @@ public class LiveScoresDetails : BottomSheetDialogFragment
 
     /// <summary>
     /// This list is static, so it outlives any single sheet. The adapter holds this same list, not
-    /// a copy.
+    /// a copy; each load puts a new list here rather than changing the one shown.
     /// </summary>
-    private static readonly List<MatchTimeCard> MoreScoreList = new();
+    private static List<MatchTimeCard> MoreScoreList = new();
 
     private static FragmentActivity _activity;
 
@@ -254,10 +254,10 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                 doc = Jsoup.Connect(_detailsLink.ToString()).Get();
 
                 var items = doc.Select("li[class=stats_item]");
-                // Only the first progressbar block is read for the left share. Text() joins the
-                // text of every matched element.
+                // Only the first progressbar block is read for both shares. Text() joins the text
+                // of every matched element.
                 var pullLeft = doc.Select("div[class=progressbar]").First().Select("b[class^=pull-left]").Text().AsMemory();
-                var pullRight = doc.Select("div[class=progressbar]").Select("b[class^=pull-right]").Text().AsMemory();
+                var pullRight = doc.Select("div[class=progressbar]").First().Select("b[class^=pull-right]").Text().AsMemory();
 
                 // Views may only be touched on the main thread, so every update is posted there.
                 MainThread.BeginInvokeOnMainThread(() =>
@@ -306,7 +306,9 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                     {
                         // Possession text such as "45%" becomes 45. The chart maximum is 100, so
                         // both bars are read as percentages. If parsing fails, for example on
-                        // empty text, the whole possession block is hidden.
+                        // empty text, the whole possession block is hidden. A reload replaces the
+                        // bars of the previous load.
+                        barChart?.ClearAll();
                         var itemTwo = new BarChartModel
                         {
                             BarValue = int.Parse(pullLeft.ToString().Replace("%", String1.Empty)),
@@ -339,10 +341,10 @@ public class LiveScoresDetails : BottomSheetDialogFragment
             {
                 await Task.Run(() =>
                 {
-                    // The list is static and shared by every instance, so it is emptied before
-                    // each load. Otherwise a reload after reconnecting would append duplicate
-                    // rows.
-                    MoreScoreList?.Clear();
+                    // Each load fills a list of its own and then puts it in the static field, so
+                    // the list an adapter shows is never changed under it and a reload after
+                    // reconnecting appends no duplicate rows.
+                    var moreScoreList = new List<MatchTimeCard>();
                     var moreData = doc?.Select("div[class^=cards]");
                     // At most 40 card entries are read. If moreData is null, the comparison with a
                     // null int? is false, so the loop does not run.
@@ -376,15 +378,17 @@ public class LiveScoresDetails : BottomSheetDialogFragment
                                 mPlayerName = name.ToString().AsMemory(),
                                 mTimeCard = timeCard
                             };
-                            if (!MoreScoreList.Contains(matchTimeCard))
-                                MoreScoreList.Add(matchTimeCard);
+                            if (!moreScoreList.Contains(matchTimeCard))
+                                moreScoreList.Add(matchTimeCard);
                         }
                     }
 
+                    MoreScoreList = moreScoreList;
+
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
-                        // A new adapter is built on the main thread over the shared list after it
-                        // has been filled on the worker thread.
+                        // A new adapter is built on the main thread over the list filled on the
+                        // worker thread.
                         var adapter = new ScoreDetailsAdapter(_activity, MoreScoreList);
                         moreDataRecycler?.SetAdapter(adapter);
                         moreDataRecycler.SetLayoutManager(new LinearLayoutManager(_activity));
@@ -393,9 +397,14 @@ public class LiveScoresDetails : BottomSheetDialogFragment
             }
             catch (Exception)
             {
-                if (moreDataRecycler != null) moreDataRecycler.Visibility = ViewStates.Gone;
-                if (_cardMessage != null) _cardMessage.Visibility = ViewStates.Visible;
-                _txtMessege.Text = _activity?.GetString(Resource.String.no_result);
+                // After ConfigureAwait(false) this can run off the main thread, so the views are
+                // changed on it.
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    if (moreDataRecycler != null) moreDataRecycler.Visibility = ViewStates.Gone;
+                    if (_cardMessage != null) _cardMessage.Visibility = ViewStates.Visible;
+                    _txtMessege.Text = _activity?.GetString(Resource.String.no_result);
+                });
             }
         }
         catch (Exception)
@@ -542,6 +551,12 @@ public class ScoreDetailsAdapter : RecyclerView.Adapter
     }
 
     public override int ItemCount => mScoreDetails.Count;
+
+    /// <summary>
+    /// Goal entries have a view type of their own, so a holder coloured for a goal is never
+    /// recycled for a card entry.
+    /// </summary>
+    public override int GetItemViewType(int position) => mScoreDetails[position].mSymbol.ToString().Contains("goal.png") ? 1 : 0;
 }
 
 public class ScoreDetailViewHolder : RecyclerView.ViewHolder

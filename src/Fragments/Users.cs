@@ -104,8 +104,9 @@ namespace Wordpress.Fragments
                 _userIndex = 1;
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
+                    // Mode 2 fetches the first page from the network and caches it, past the kept list.
                     Task.Run(
-                        () => GetUsers(0), _cancelManager.Token).ContinueWith(_ => { _mRefresher?.EndRefresh(true); },
+                        () => GetUsers(2), _cancelManager.Token).ContinueWith(_ => { _mRefresher?.EndRefresh(true); },
                         _cancelManager.Token);
                 });
             }
@@ -284,6 +285,8 @@ namespace Wordpress.Fragments
                                 }
                             }
 
+                            // The list starts again at page 1, whatever page an earlier screen reached.
+                            _userIndex = 1;
                             _userResult = await Task.Run(
                                 () => GetJson.GetUsersAsync(_context, _userIndex, 10, "id", null, "238"),
                                 _cancelManager.Token).ConfigureAwait(false);
@@ -323,6 +326,7 @@ namespace Wordpress.Fragments
                             {
                                 _uAdapter = _mRecyclerView?.GetAdapter() as UsersAdapter;
                                 _uAdapter?.AddItems(_userResult);
+                                _uAdapter?.NotifyLoadingFinished();
                             });
 
                             try

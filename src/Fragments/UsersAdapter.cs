@@ -38,6 +38,10 @@ namespace Wordpress.Fragments
 
         public override int ItemCount => Items?.Count ?? 0;
 
+        // The highlighted row has a view type of its own, so its colours never reach a holder
+        // recycled for another row.
+        public override int GetItemViewType(int position) => _background != -1 && _background == position ? 1 : 0;
+
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             View view = LayoutInflater.From(parent?.Context)?
@@ -152,7 +156,10 @@ namespace Wordpress.Fragments
                 foreach (var t in list) Items.Add(t);
             }
 
-            return Task.Run((Action) Action);
+            // Run on the caller's (main) thread, where the list's rows are read; the caller
+            // notifies the list after it.
+            Action();
+            return Task.CompletedTask;
         }
 
         private class MyUser : ListViewHolder

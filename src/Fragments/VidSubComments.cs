@@ -163,7 +163,9 @@ public class VidSubComments : BottomSheetDialogFragment, Com.Telerik.Widget.List
         }
 
         // Continues off the UI thread, which is why view changes below go through the main thread.
-        SList = await GetJson.GetVideoSubCommentsAsync(Activity, Arguments?.GetString("ParentID"), pageToken).ConfigureAwait(false);
+        // A bad response gives null, which counts as no replies, so a follow-up page still ends
+        // its loading below.
+        SList = await GetJson.GetVideoSubCommentsAsync(Activity, Arguments?.GetString("ParentID"), pageToken).ConfigureAwait(false) ?? new();
         if (isFirstLoad == 0)
         {
             MainThread.BeginInvokeOnMainThread(() =>

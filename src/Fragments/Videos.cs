@@ -104,8 +104,8 @@ public class Videos : Fragment, Com.Telerik.Widget.List.SwipeRefreshBehavior.ISw
             _mRecyclerView.SetItemAnimator(animator1);
             _txtButton.Click += Retry;
             MainThread.BeginInvokeOnMainThread(() => { _mShimmerText?.StartShimmer(); });
-            // This is a static event, so the fragment stays referenced until OnDestroy
-            // unsubscribes it.
+            // This is a static event, so the fragment stays referenced until OnDestroyView
+            // unsubscribes it with the view.
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
             // The first load starts here, and only when the list view exists.
             GetJson.RunTask(GetVideosAsync, _mShimmerText, _mRecyclerView, _cardMessage);
@@ -122,9 +122,9 @@ public class Videos : Fragment, Com.Telerik.Widget.List.SwipeRefreshBehavior.ISw
         try
         {
             ReadOnlyMemory<char> vidData = (_activity?.GetString(Resource.String.textFileName) + "/Videos").AsMemory();
-            // True when the cache entry exists or has not expired. Either result sends the load to
+            // True when the cache entry exists and has not expired; only then does the load use
             // the cache instead of the network.
-            var isFileExists = await CacheAdapter.Exists(vidData.ToString()).ConfigureAwait(false) || !await CacheAdapter.IsExpired(vidData.ToString()).ConfigureAwait(false);
+            var isFileExists = await CacheAdapter.Exists(vidData.ToString()).ConfigureAwait(false) && !await CacheAdapter.IsExpired(vidData.ToString()).ConfigureAwait(false);
             // Offline: show cached data if there is any, otherwise the connection message with a
             // retry button.
             if (Function.IsNotConnected())
@@ -271,6 +271,15 @@ public class Videos : Fragment, Com.Telerik.Widget.List.SwipeRefreshBehavior.ISw
             return;
         }
         GetJson.RunTask(GetVideosAsync, _mShimmerText, _mRecyclerView, _cardMessage);
+    }
+
+    /// <summary>
+    /// Unsubscribing stops reloads for a fragment whose view is gone (on the back stack).
+    /// </summary>
+    public override void OnDestroyView()
+    {
+        base.OnDestroyView();
+        Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
     }
 
     /// <summary>

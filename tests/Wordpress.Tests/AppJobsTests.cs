@@ -91,11 +91,34 @@ public class AppJobsTests(DeviceFixture fixture)
             Assert.Matches(@"#txt_Shots_on_goalTwo ""\d+""", sheet);
             Assert.Contains("#txtPlayerName", sheet);
             Assert.Contains("#txt_timeCard \"الدقيقة :", sheet);
+            // The connection comes back: the sheet loads again, its chart still two bars.
+            Run("offline");
+            Run("online");
+            Assert.Equal(2, Regex.Matches(Run("screen"), @"\d+/100\]").Count);
         }
         finally
         {
             Run("back");
             Run("menu action_today");
+        }
+    }
+
+    /// The connection comes back after the screen was left for another and shown again: one reload.
+    [Fact]
+    public void LiveScoresReloadOnceWhenTheConnectionComesBack()
+    {
+        Home();
+        Run("nav nav_scory");
+        try
+        {
+            var rows = Outcomes(Run("screen")).Length;
+            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
+            Assert.Equal(rows, Outcomes(Run("screen")).Length);
+        }
+        finally
+        {
+            Run("online");
+            fixture.Home(anew: true);
         }
     }
 

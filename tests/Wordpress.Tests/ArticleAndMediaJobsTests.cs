@@ -3,7 +3,9 @@ using System.Text.RegularExpressions;
 using Android.Webkit;
 using StandIn;
 using Wordpress.Activities;
+using Wordpress.Adapters;
 using Wordpress.Helpers;
+using Wordpress.Models;
 using Xunit;
 
 namespace Wordpress.Tests;
@@ -241,6 +243,52 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Assert.Equal(8, authors.Length);
         Assert.All(authors, a => Assert.Equal(names[1], a));
         Assert.DoesNotContain("(loading more)", detail);
+    }
+
+    /// A pull reloads the authors past a kept list; a later visit whose list is no longer kept starts at page 1.
+    [Fact]
+    public async Task AuthorsRefreshAndReopen()
+    {
+        string[] names = ["أحمد سالم", "منى عبد الله", "كريم حسن"];
+        var key = OnMain(() => Device.TopActivity.GetString(Resource.String.SectionLink)) + "/Users";
+        // Kept from a visit when the site had one author.
+        var one = (await GetJson.GetUsersAsync((AndroidX.Fragment.App.FragmentActivity)Device.TopActivity, 1, 10, "id")).Take(1).ToList();
+        await Function.AddToCacheAsync(key, one, 15);
+        await CacheRulesTests.Until(async () => (await CacheAdapter.Get<List<EmbeddedAuthor>>(key))?.Count == 1);
+        Home();
+        Run("nav nav_post_by_author");
+        Assert.Equal(names[..1], Texts(Run("screen"), "tv_name"));
+        Run("pull recyler");
+        Assert.Equal(names, Texts(Run("screen"), "tv_name"));
+
+        Run("end recyler");
+        Run("nav nav_home");
+        await CacheAdapter.Empty(key);
+        Run("nav nav_post_by_author");
+        Assert.Equal(names, Texts(Run("screen"), "tv_name"));
+    }
+
+    /// An expired list is loaded again; the connection coming back to a screen shown again from the back stack
+    /// reloads it once.
+    [Fact]
+    public async Task VideosReloadAnExpiredListAndOnceWhenTheConnectionComesBack()
+    {
+        var key = OnMain(() => Device.TopActivity.GetString(Resource.String.textFileName)) + "/Videos";
+        await CacheAdapter.Empty(key);
+        CacheAdapter.Add(key, new YoutubeRoot(), TimeSpan.FromMinutes(-1));
+        await CacheRulesTests.Until(() => CacheAdapter.Exists(key));
+        Home();
+        Run("nav nav_video");
+        try
+        {
+            Assert.Equal(8, Texts(Run("screen"), "txtData").Length);
+            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
+        }
+        finally
+        {
+            Run("online");
+            fixture.Home(anew: true);
+        }
     }
 
     [Fact]

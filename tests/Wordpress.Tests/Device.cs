@@ -29,6 +29,18 @@ public sealed class DeviceFixture : IAsyncLifetime
         Shell.Run("log");
         return Shell.Run("screen");
     }
+
+    /// Leaves the screen shown for the news screen and comes back to it by back (its view is made again, the
+    /// fragment kept), then switches the connection off and on. Gives the log of that.
+    public string BackAndReconnect()
+    {
+        Shell.Run("nav nav_home");
+        Shell.Run("back");
+        Shell.Run("log");
+        Shell.Run("offline");
+        Shell.Run("online");
+        return Shell.Run("log");
+    }
 }
 
 [CollectionDefinition("device")]

@@ -67,6 +67,7 @@ namespace AndroidX.Fragment.App
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
+        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
 
@@ -239,6 +240,7 @@ namespace AndroidX.Fragment.App
                 {
                     case Fragment.Started: Call(f.OnPause); break;
                     case Fragment.Created:
+                        Call(f.OnDestroyView);
                         Call(f.ViewDestroyed);
                         if (f.View?.Parent is ViewGroup p) p.RemoveView(f.View);
                         f.View = null;

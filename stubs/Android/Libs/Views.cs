@@ -35,6 +35,7 @@ namespace Me.ITheBK
         public BarChart(Context context) : base(context) { }
         public int BarMaxValue { get; set; }
         public void AddBar(BarChartModel model) { CheckThread(); _bars.Add(model); }
+        public void ClearAll() { CheckThread(); _bars.Clear(); }
         protected internal override string DescribeState() =>
             string.Join(" ", _bars.Select(b => $"[{b.BarText?.Trim()} {b.BarValue}/{BarMaxValue}]").Append(base.DescribeState()).Where(s => s != null));
     }
