@@ -47,9 +47,9 @@ namespace Wordpress.Adapters
             if (holder is DbAdapter.FavoritePost c)
                 try
                 {
-                    // The row is matched by its displayed title, so the title text must match what
-                    // the store keys on.
-                    var key = await GetKeyByTitleAsync(c.MTitle?.Text).ConfigureAwait(false);
+                    // The row is matched by the title its favourite was stored with; the text shown
+                    // is that title decoded, which the store does not key on.
+                    var key = await GetKeyByTitleAsync(((c.BindingAdapter as DbAdapter)?.Items[c.AbsoluteAdapterPosition] as Favorites)?.Title).ConfigureAwait(false);
                     await DeleteOneAsync(key).ConfigureAwait(false);
 
                     // se deu pra deletar da pra atualizar a interface

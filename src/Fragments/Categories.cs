@@ -294,14 +294,15 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                                 MainThread.BeginInvokeOnMainThread(() => _loadMore?.EndLoad());
                                 return;
                             }
-                            var added = new TaskCompletionSource<Task>();
+                            var added = new TaskCompletionSource();
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
                                 //Run on UI
                                  _cAdapter = recycleview?.GetAdapter() as CategoryAdapter;
                                 // Categories with a count of zero are left out, so only categories
                                 // holding posts reach the grid.
-                                added.SetResult(_cAdapter?.AddItems(_categoryList.FindAll(m => m?.Count > 0)) ?? Task.CompletedTask);
+                                _cAdapter?.AddItems(_categoryList.FindAll(m => m?.Count > 0));
+                                added.SetResult();
                                 _cAdapter?.NotifyLoadingFinished();
                             });
                             // A page shorter than 10 is treated as the last one and ends
@@ -318,7 +319,7 @@ public class Categories : AndroidX.Fragment.App.Fragment, LoadOnDemandBehavior.I
                             {
                                 // Saves all items in the adapter once this page is added, so the
                                 // cache holds every page loaded so far rather than only this page.
-                                await (await added.Task.ConfigureAwait(false)).ConfigureAwait(false);
+                                await added.Task.ConfigureAwait(false);
                                 await Function.AddToCacheAsync($"{catData}", _cAdapter?.Items).ConfigureAwait(false);
                             }
                             catch (Exception)

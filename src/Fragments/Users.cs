@@ -106,7 +106,7 @@ namespace Wordpress.Fragments
                 {
                     // Mode 2 fetches the first page from the network and caches it, past the kept list.
                     Task.Run(
-                        () => GetUsers(2), _cancelManager.Token).ContinueWith(_ => { _mRefresher?.EndRefresh(true); },
+                        () => GetUsers(2), _cancelManager.Token).ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }),
                         _cancelManager.Token);
                 });
             }

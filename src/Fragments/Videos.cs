@@ -526,9 +526,9 @@ public class Videos : Fragment, Com.Telerik.Widget.List.SwipeRefreshBehavior.ISw
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 // The refresh token is the one OnDestroy cancels. The continuation stops the
-                // spinner once the load ends.
+                // spinner on the main thread once the load ends.
                 Task.Run(GetVideosAsync, _cancelManager.Token)
-                    .ContinueWith(_ => { _mRefresher?.EndRefresh(true); }, _cancelManager.Token)
+                    .ContinueWith(_ => MainThread.BeginInvokeOnMainThread(() => { _mRefresher?.EndRefresh(true); }), _cancelManager.Token)
                     .ConfigureAwait(false);
             });
         }

@@ -75,9 +75,15 @@ public class AppJobsTests(DeviceFixture fixture)
             var picked = Outcomes(Run("screen"));
             Assert.Contains(Finished, picked);
             Assert.All(picked, o => Assert.Contains(o, new[] { Finished, Postponed }));
+
+            // Shown again from the back stack, the screen reloads once when the connection comes back.
+            var rows = Outcomes(Run("screen")).Length;
+            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
+            Assert.Equal(rows, Outcomes(Run("screen")).Length);
         }
         finally
         {
+            Run("online");
             Run("menu action_today");
         }
     }
@@ -112,25 +118,6 @@ public class AppJobsTests(DeviceFixture fixture)
         {
             Run("back");
             Run("menu action_today");
-        }
-    }
-
-    /// The connection comes back after the screen was left for another and shown again: one reload.
-    [Fact]
-    public void LiveScoresReloadOnceWhenTheConnectionComesBack()
-    {
-        Home();
-        Run("nav nav_scory");
-        try
-        {
-            var rows = Outcomes(Run("screen")).Length;
-            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
-            Assert.Equal(rows, Outcomes(Run("screen")).Length);
-        }
-        finally
-        {
-            Run("online");
-            fixture.Home(anew: true);
         }
     }
 

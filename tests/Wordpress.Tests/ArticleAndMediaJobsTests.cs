@@ -252,12 +252,22 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
     }
 
     [Fact]
-    public void AuthorsAndThePostsOfOne()
+    public async Task AuthorsAndThePostsOfOne()
     {
+        string[] names = ["أحمد سالم", "منى عبد الله", "كريم حسن"];
+        var key = OnMain(() => Device.TopActivity.GetString(Resource.String.SectionLink)) + "/Users";
+        // Kept from a visit when the site had one author: a pull reloads the authors past the kept list.
+        var one = (await GetJson.GetUsersAsync((AndroidX.Fragment.App.FragmentActivity)Device.TopActivity, 1, 10, "id")).Take(1).ToList();
+        await Function.AddToCacheAsync(key, one, 15);
+        await CacheRulesTests.Until(async () => (await CacheAdapter.Get<List<EmbeddedAuthor>>(key))?.Count == 1);
         Home();
         Run("nav nav_post_by_author");
-        string[] names = ["أحمد سالم", "منى عبد الله", "كريم حسن"];
-        Assert.Equal(names, Texts(Run("screen"), "tv_name"));
+        Assert.Equal(names[..1], Texts(Run("screen"), "tv_name"));
+        Run("pull recyler");
+        var s = Run("screen");
+        Assert.Equal(names, Texts(s, "tv_name"));
+        Assert.DoesNotContain("(refreshing)", s);
+        Run("end recyler");
         Run("tap tv_name 2");
         Run("end detailRecyle");
         var detail = Run("screen");
@@ -267,57 +277,22 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         Assert.Equal(8, authors.Length);
         Assert.All(authors, a => Assert.Equal(names[1], a));
         Assert.DoesNotContain("(loading more)", detail);
-    }
 
-    /// A pull reloads the authors past a kept list; a later visit whose list is no longer kept starts at page 1.
-    [Fact]
-    public async Task AuthorsRefreshAndReopen()
-    {
-        string[] names = ["أحمد سالم", "منى عبد الله", "كريم حسن"];
-        var key = OnMain(() => Device.TopActivity.GetString(Resource.String.SectionLink)) + "/Users";
-        // Kept from a visit when the site had one author.
-        var one = (await GetJson.GetUsersAsync((AndroidX.Fragment.App.FragmentActivity)Device.TopActivity, 1, 10, "id")).Take(1).ToList();
-        await Function.AddToCacheAsync(key, one, 15);
-        await CacheRulesTests.Until(async () => (await CacheAdapter.Get<List<EmbeddedAuthor>>(key))?.Count == 1);
+        // A later visit whose list is no longer kept starts at page 1.
         Home();
-        Run("nav nav_post_by_author");
-        Assert.Equal(names[..1], Texts(Run("screen"), "tv_name"));
-        Run("pull recyler");
-        Assert.Equal(names, Texts(Run("screen"), "tv_name"));
-
-        Run("end recyler");
-        Run("nav nav_home");
         await CacheAdapter.Empty(key);
         Run("nav nav_post_by_author");
         Assert.Equal(names, Texts(Run("screen"), "tv_name"));
     }
 
-    /// An expired list is loaded again; the connection coming back to a screen shown again from the back stack
-    /// reloads it once.
     [Fact]
-    public async Task VideosReloadAnExpiredListAndOnceWhenTheConnectionComesBack()
+    public async Task VideosWithTheGridChoice()
     {
+        // An expired list is loaded again.
         var key = OnMain(() => Device.TopActivity.GetString(Resource.String.textFileName)) + "/Videos";
         await CacheAdapter.Empty(key);
         CacheAdapter.Add(key, new YoutubeRoot(), TimeSpan.FromMinutes(-1));
         await CacheRulesTests.Until(() => CacheAdapter.Exists(key));
-        Home();
-        Run("nav nav_video");
-        try
-        {
-            Assert.Equal(8, Texts(Run("screen"), "txtData").Length);
-            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
-        }
-        finally
-        {
-            Run("online");
-            fixture.Home(anew: true);
-        }
-    }
-
-    [Fact]
-    public void VideosWithTheGridChoice()
-    {
         Home();
         Run("nav nav_video");
         try
@@ -341,9 +316,16 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
             Assert.Contains("grid3 \"شبكة مختلطة\" [x]", Run("menu"));
             Run("menu grid1");
             Assert.Contains("#recycler_view1\n", Run("screen"));
+            Run("errors");
+            Run("pull recycler_view1");
+            Assert.DoesNotContain("original thread", Run("errors"));
+
+            // Shown again from the back stack, the screen reloads once when the connection comes back.
+            Assert.Single(Regex.Matches(fixture.BackAndReconnect(), "snackbar: "));
         }
         finally
         {
+            Run("online");
             OnMain(() => { Function.Pref.Edit().PutInt(Microsoft.Maui.ApplicationModel.AppInfo.Name + "GridType", 1).Apply(); return 0; });
         }
     }

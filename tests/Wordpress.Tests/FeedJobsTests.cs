@@ -244,10 +244,11 @@ public class FeedJobsTests(DeviceFixture fixture)
             Assert.Empty(await Saved(Gold));
             Assert.Single(await Saved(Book));
 
-            // A title kept as WordPress renders it shows decoded; swiping it away leaves the other bookmarks.
+            // A title kept as WordPress renders it shows decoded; swiping it away deletes it alone.
             await Database.AddFavoriteAsync(new Database.Favorites { Title = Rendered, PostId = "-1", Published = DateTime.Now });
             Run("pull recyclerView");
             Run($"swipe recyclerView {Array.IndexOf(Rows(), WebUtility.HtmlDecode(Rendered)) + 1}");
+            Assert.Empty(await Saved(Rendered));
             Assert.Single(await Saved(Book));
 
             // A bookmark saved elsewhere shows after a pull.

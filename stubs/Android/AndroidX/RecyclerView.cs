@@ -51,6 +51,7 @@ namespace AndroidX.RecyclerView.Widget
                     var holder = _adapter.OnCreateViewHolder(this, type);
                     holder.ItemViewType = type;
                     holder.AbsoluteAdapterPosition = i;
+                    holder.BindingAdapter = _adapter;
                     _adapter.OnBindViewHolder(holder, i);
                     _holders.Add(holder);
                     if (holder.ItemView.Parent == null) AddRow(holder);
@@ -103,6 +104,7 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(View itemView) { ItemView = itemView ?? throw new Java.Lang.IllegalArgumentException("itemView may not be null"); }
             public View ItemView { get; }
             public int AbsoluteAdapterPosition { get; internal set; } = -1;
+            public Adapter BindingAdapter { get; internal set; }
             public int ItemViewType { get; internal set; }
         }
 
