@@ -387,16 +387,16 @@ public class AppJobsTests(DeviceFixture fixture)
     {
         // The phone in the host's own process, launched three times on one data folder: a first launch ever keeps nothing.
         var data = Path.Combine(Path.GetTempPath(), "wp-tests-" + Guid.NewGuid().ToString("N"));
-        string Launch(string work = "work\noffline")
+        string NewsScreen(string work = "work\noffline")
         {
-            var output = AppJobsTests.Launch(data, work + "\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
+            var output = Launch(data, work + "\nnav nav_setting\nnav nav_home\nscreen\nquit\n");
             return output[output.LastIndexOf("> screen", StringComparison.Ordinal)..];
         }
         // The first two times the work runs, then the phone goes off line and opens the news screen anew. The news screen's first
         // load keeps a page of 10 posts; on the second launch the work keeps its own page of 5 in its place.
-        Assert.Equal(10, Regex.Matches(Launch(), "#itemTitle").Count);
-        Assert.Equal(5, Regex.Matches(Launch(), "#itemTitle").Count);
+        Assert.Equal(10, Regex.Matches(NewsScreen(), "#itemTitle").Count);
+        Assert.Equal(5, Regex.Matches(NewsScreen(), "#itemTitle").Count);
         // Work that runs off line fetches nothing and keeps the page it kept before.
-        Assert.Equal(5, Regex.Matches(Launch("offline\nwork"), "#itemTitle").Count);
+        Assert.Equal(5, Regex.Matches(NewsScreen("offline\nwork"), "#itemTitle").Count);
     }
 }

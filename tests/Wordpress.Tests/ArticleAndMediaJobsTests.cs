@@ -240,7 +240,7 @@ public class ArticleAndMediaJobsTests(DeviceFixture fixture)
         int Restored()
         {
             Run("offline");
-            Adapters.CacheAdapter.Empty("https://content-host.example/Categories").Wait();
+            CacheAdapter.Empty(OnMain(() => Device.TopActivity.GetString(Resource.String.categories)) + "/Categories").Wait();
             Run("log");
             Run("online");
             return Regex.Matches(Run("log"), "snackbar: عاد الاتصال بالإنترنت").Count;
